@@ -1710,42 +1710,9 @@ namespace SYTERIAClient
                 xlApp = new Microsoft.Office.Interop.Excel.Application();
                 oWB = xlApp.Workbooks.Add(Missing.Value);
                 xlApp.ScreenUpdating = false;
-                if (oWB == null)
+                if (!prepareWorkbook(xlApp, oWB))
                 {
-                    System.Windows.Forms.MessageBox.Show("Error: To get Excel workbook. Please enable Excel-Macro.",
-                                                        "SYTERIA-Client Info.",
-                                                        System.Windows.Forms.MessageBoxButtons.OK,
-                                                        System.Windows.Forms.MessageBoxIcon.Error);
                     return;
-                }
-
-                //Test whether trust to VBA is enabled
-                try
-                {
-                    // Reading VBProject throws when Excel does not trust access to the VBA project
-                    // object model. The export stops here, before anything is written; the finally
-                    // block still releases the COM objects.
-                    object vbProject = oWB.VBProject;
-                }
-                catch (Exception)
-                {
-                    System.Windows.Forms.MessageBox.Show("Excel-Macros have been disabled. Please enable and export again.");
-                    return;
-                }
-
-                if (s_predefinedmacro == 1)
-                {
-                    //Find AddIn syteria_macro
-                    foreach (Excel.AddIn oAddin in xlApp.AddIns)
-                    {
-                        // Switching Installed off and on again makes Excel reload syteria_macro.xlam,
-                        // so the predefined click macro is loaded in this Excel session.
-                        if (oAddin.Name.Equals("syteria_macro.xlam", StringComparison.CurrentCultureIgnoreCase))
-                        {
-                            oAddin.Installed = false;
-                            oAddin.Installed = true;
-                        }
-                    }
                 }
 
                 //add data to cells
@@ -1958,89 +1925,8 @@ namespace SYTERIAClient
                             oSheet.Columns[1, Type.Missing].ColumnWidth = 14;
                             oSheet.Rows[1, Type.Missing].RowHeight = 32;
 
-                            Excel.Buttons myButtons = oSheet.Buttons(Type.Missing);
-
-
-                            double mytL = c3.Left;
-                            double mytT = c3.Top;
-                            double mytWidth = c3.Width;
-                            Excel.Button tmpButton = myButtons.Add(mytL,
-                                                                    mytT,
-                                                                    mytWidth,
-                                                                    (double)c3.Height);
-                            xlApp.WindowState = Microsoft.Office.Interop.Excel.XlWindowState.xlMaximized;
-                            xlApp.DisplayFullScreen = false;
-                            xlApp.Visible = true;
-                            Random rnd = new Random();
-                            int randomNumber = rnd.Next(0, 100000);
-                            tmpButton.AutoScaleFont = true;
-                            tmpButton.HorizontalAlignment = true;
-                            tmpButton.VerticalAlignment = true;
-                            // The button name and its OnAction must agree with the macro that
-                            // exists in Excel. With the predefined macro, the name gets a random
-                            // suffix and every button calls SYTERIAClientInExcel_Click from the
-                            // add-in. Otherwise the name is fixed and OnAction points to
-                            // SYTERIAClientInExcel_Click_<n>, which buttonMacro generates with the
-                            // same random number.
-                            if (s_predefinedmacro == 1)
-                            {
-                                tmpButton.Name = "SYTERIAClientInExcel_" + randomNumber.ToString();
-                            }
-                            else
-                            {
-                                tmpButton.Name = "SYTERIAClientInExcel";
-                            }
-                            tmpButton.Text = "BRAROLIX \nDaten-System";
-                            tmpButton.Font.Bold = true;
-                            tmpButton.Font.Color = System.Drawing.Color.White;
-                            tmpButton.Font.Size = 10;
-                            tmpButton.PrintObject = true;
-
-                            //>>For differences in office 12 and office 15 and office 16 
-                            RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("Excel.Application\\CurVer");
-                            if (key != null)
-                            {
-                                string curver = "";
-                                try
-                                {
-                                    curver = (String)key.GetValue(string.Empty);
-                                }
-                                catch
-                                {
-                                    curver = "";
-                                }
-
-                                if (curver.IndexOf("Excel.Application.") != -1)
-                                {
-                                    // The last two characters of the CurVer value give the Excel
-                                    // version. For example "Excel.Application.16" gives 16, which
-                                    // is above 12, so the caption turns dark red. Unparsable
-                                    // values count as 0 and leave it white.
-                                    string pureVersion = curver.Substring(curver.Length - 2);
-                                    int versionNumber = 0;
-                                    try
-                                    {
-                                        versionNumber = Int32.Parse(pureVersion);
-                                    }
-                                    catch
-                                    {
-                                        versionNumber = 0;
-                                    }
-                                    if (versionNumber > 12)
-                                    {
-                                        tmpButton.Font.Color = System.Drawing.Color.DarkRed;
-                                    }
-                                }
-                            }
-
-                            if (s_predefinedmacro == 1)
-                            {
-                                tmpButton.OnAction = "SYTERIAClientInExcel_Click";
-                            }
-                            else
-                            {
-                                tmpButton.OnAction = "SYTERIAClientInExcel_Click_" + randomNumber.ToString();
-                            }
+                            int randomNumber;
+                            Excel.Button tmpButton = addButton(xlApp, oSheet, c3, out randomNumber);
 
                             //The maximum timeseries that can be send
                             if (tags_all_list.Count > 1000)
@@ -2086,12 +1972,12 @@ namespace SYTERIAClient
                 // The COM references are released and the garbage collector runs with finalizers
                 // so that this process holds no references to the Excel instance, which keeps
                 // running under user control.
-                if (oWB != null)
+                if (oWB != null && Marshal.IsComObject(oWB))
                 {
                     Marshal.ReleaseComObject(oWB);
                 }
 
-                if (xlApp != null)
+                if (xlApp != null && Marshal.IsComObject(xlApp))
                 {
                     Marshal.ReleaseComObject(xlApp);
                 }
@@ -2104,6 +1990,297 @@ namespace SYTERIAClient
 
             DateTime e1 = DateTime.Now;
             TimeSpan elapsed = e1.ToUniversalTime() - s.ToUniversalTime();
+        }
+
+        /// <summary>
+        /// Writes a data or metadata export to Excel and adds a button that calls the Excel add-in.
+        /// p_distList is the table plus the three-row trailer (empty row, time-stamp row, empty row)
+        /// that both callers append. "Write to new workbook" starts a new Excel. "Write to current
+        /// cursor-position" targets the active cell, and "Write to new sheet" cell A1 of a new sheet in
+        /// the active workbook, of a running Excel instance (MyDialog picks one of several) or of a
+        /// new Excel when none runs. As in writeToPivot, the button goes over the target cell and the
+        /// table one column right of it, from its row.
+        /// </summary>
+        public void writeToExcel(List<List<string>> p_distList,
+                                 string exportType,
+                                 string choice,
+                                 string odbcName,
+                                 object sender,
+                                 System.EventArgs e)
+        {
+            Microsoft.Office.Interop.Excel.Application xlApp = null;
+            Microsoft.Office.Interop.Excel.Workbook oWB = null;
+            Microsoft.Office.Interop.Excel.Worksheet oSheet;
+            Excel.Range xlRange = null;
+
+            try
+            {
+                if (!choice.Equals("Write to new workbook"))
+                {
+                    List<object> excelInstances = MSExcelWorkbookRunningInstances.Enum().ToList();
+                    int chosenInstance = 0;
+                    if (excelInstances.Count > 1)
+                    {
+                        List<string> excelCapList = new List<string>();
+                        foreach (Excel.Workbook runningWorkbook in excelInstances)
+                        {
+                            excelCapList.Add(runningWorkbook.FullName);
+                        }
+                        MyDialog myDialog = new MyDialog(excelCapList);
+                        if (myDialog.ShowDialog() != DialogResult.OK)
+                        {
+                            return;
+                        }
+                        chosenInstance = myDialog.Radio;
+                    }
+                    if (excelInstances.Count != 0)
+                    {
+                        xlApp = ((Excel.Workbook)excelInstances[chosenInstance]).Application;
+                        oWB = xlApp.ActiveWorkbook;
+                        if (choice.Equals("Write to new sheet"))
+                        {
+                            oWB.Worksheets.Add(Missing.Value, Missing.Value, Missing.Value, Missing.Value);
+                        }
+                        else
+                        {
+                            xlRange = xlApp.ActiveCell;
+                        }
+                    }
+                }
+
+                // No running Excel, or a new workbook asked for: a new Excel with a new workbook.
+                if (xlApp == null)
+                {
+                    xlApp = new Microsoft.Office.Interop.Excel.Application();
+                    oWB = xlApp.Workbooks.Add(Missing.Value);
+                }
+                xlApp.ScreenUpdating = false;
+                if (!prepareWorkbook(xlApp, oWB))
+                {
+                    return;
+                }
+
+                oSheet = (Excel.Worksheet)oWB.ActiveSheet;
+                if (xlRange == null)
+                {
+                    xlRange = (Excel.Range)oSheet.Cells[1, 1];
+                }
+                int rowNumber = xlRange.Row;
+                int columnNumber = xlRange.Column;
+
+                int columnCount = 1;
+                foreach (List<string> valuesList in p_distList)
+                {
+                    if (columnCount < valuesList.Count)
+                    {
+                        columnCount = valuesList.Count;
+                    }
+                }
+                object[,] dispList_array = new object[p_distList.Count, columnCount];
+                for (int i = 0; i < p_distList.Count; i++)
+                {
+                    for (int j = 0; j < p_distList[i].Count; j++)
+                    {
+                        dispList_array[i, j] = p_distList[i][j];
+                    }
+                }
+                ((Excel.Range)oSheet.Cells[rowNumber, columnNumber + 1])
+                    .Resize[p_distList.Count, columnCount]
+                    .Value[Excel.XlRangeValueDataType.xlRangeValueDefault] = dispList_array;
+
+                // The target column and row are enlarged so that the button placed over the target
+                // cell can show its two-line caption.
+                oSheet.Columns[columnNumber, Type.Missing].ColumnWidth = 14;
+                oSheet.Rows[rowNumber, Type.Missing].RowHeight = 32;
+                int randomNumber;
+                Excel.Button tmpButton = addButton(xlApp, oSheet, xlRange, out randomNumber);
+
+                // The labels are the series names of the table's first row. A data export is
+                // bounded by its first and last date, the last data row standing before the
+                // three-row trailer; a metadata export has no period.
+                List<string> labels_list = new List<string>();
+                if (p_distList.Count > 0 && p_distList[0].Count > 1)
+                {
+                    labels_list = p_distList[0].GetRange(1, p_distList[0].Count - 1);
+                }
+                string periodFromStr = "";
+                string periodToStr = "";
+                if (exportType.Equals("data") && p_distList.Count > 4)
+                {
+                    periodFromStr = p_distList[1][0];
+                    periodToStr = p_distList[p_distList.Count - 4][0];
+                }
+                if (s_predefinedmacro == 0)
+                {
+                    buttonMacro(tmpButton.Name,
+                                    labels_list,
+                                    periodFromStr,
+                                    periodToStr,
+                                    rowNumber,
+                                    columnNumber,
+                                    randomNumber,
+                                    exportType,
+                                    odbcName,
+                                    xlApp,
+                                    oWB,
+                                    oSheet);
+                }
+
+                xlApp.ScreenUpdating = true;
+                xlApp.Visible = true;
+                xlApp.UserControl = true;
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show("Error: " + ex.Message + " Line: " + ex.Source,
+                                    "SYTERIA-Client Info.",
+                                    System.Windows.Forms.MessageBoxButtons.OK,
+                                    System.Windows.Forms.MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
+        /// Checks that the workbook exists and that Excel trusts access to its VBA project, telling
+        /// the user otherwise, and with the predefined macro reloads syteria_macro.xlam. Returns false
+        /// when the export has to stop.
+        /// </summary>
+        private bool prepareWorkbook(Microsoft.Office.Interop.Excel.Application xlApp,
+                                     Microsoft.Office.Interop.Excel.Workbook oWB)
+        {
+            if (oWB == null)
+            {
+                System.Windows.Forms.MessageBox.Show("Error: To get Excel workbook. Please enable Excel-Macro.",
+                                                    "SYTERIA-Client Info.",
+                                                    System.Windows.Forms.MessageBoxButtons.OK,
+                                                    System.Windows.Forms.MessageBoxIcon.Error);
+                return false;
+            }
+
+            //Test whether trust to VBA is enabled
+            try
+            {
+                // Reading VBProject throws when Excel does not trust access to the VBA project
+                // object model. The export stops here, before anything is written; the finally
+                // block still releases the COM objects.
+                object vbProject = oWB.VBProject;
+            }
+            catch (Exception)
+            {
+                System.Windows.Forms.MessageBox.Show("Excel-Macros have been disabled. Please enable and export again.");
+                return false;
+            }
+
+            if (s_predefinedmacro == 1)
+            {
+                //Find AddIn syteria_macro
+                foreach (Excel.AddIn oAddin in xlApp.AddIns)
+                {
+                    // Switching Installed off and on again makes Excel reload syteria_macro.xlam,
+                    // so the predefined click macro is loaded in this Excel session.
+                    if (oAddin.Name.Equals("syteria_macro.xlam", StringComparison.CurrentCultureIgnoreCase))
+                    {
+                        oAddin.Installed = false;
+                        oAddin.Installed = true;
+                    }
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Puts the refresh button over the cell c3, with its name, caption, font and OnAction.
+        /// randomNumber is the suffix of the button name (predefined macro) or of the macro that
+        /// OnAction names, which buttonMacro generates with the same number.
+        /// </summary>
+        private Excel.Button addButton(Microsoft.Office.Interop.Excel.Application xlApp,
+                                        Microsoft.Office.Interop.Excel.Worksheet oSheet,
+                                        Excel.Range c3,
+                                        out int randomNumber)
+        {
+            Excel.Buttons myButtons = oSheet.Buttons(Type.Missing);
+
+
+            double mytL = c3.Left;
+            double mytT = c3.Top;
+            double mytWidth = c3.Width;
+            Excel.Button tmpButton = myButtons.Add(mytL,
+                                                    mytT,
+                                                    mytWidth,
+                                                    (double)c3.Height);
+            xlApp.WindowState = Microsoft.Office.Interop.Excel.XlWindowState.xlMaximized;
+            xlApp.DisplayFullScreen = false;
+            xlApp.Visible = true;
+            Random rnd = new Random();
+            randomNumber = rnd.Next(0, 100000);
+            tmpButton.AutoScaleFont = true;
+            tmpButton.HorizontalAlignment = true;
+            tmpButton.VerticalAlignment = true;
+            // The button name and its OnAction must agree with the macro that
+            // exists in Excel. With the predefined macro, the name gets a random
+            // suffix and every button calls SYTERIAClientInExcel_Click from the
+            // add-in. Otherwise the name is fixed and OnAction points to
+            // SYTERIAClientInExcel_Click_<n>, which buttonMacro generates with the
+            // same random number.
+            if (s_predefinedmacro == 1)
+            {
+                tmpButton.Name = "SYTERIAClientInExcel_" + randomNumber.ToString();
+            }
+            else
+            {
+                tmpButton.Name = "SYTERIAClientInExcel";
+            }
+            tmpButton.Text = "BRAROLIX \nDaten-System";
+            tmpButton.Font.Bold = true;
+            tmpButton.Font.Color = System.Drawing.Color.White;
+            tmpButton.Font.Size = 10;
+            tmpButton.PrintObject = true;
+
+            //>>For differences in office 12 and office 15 and office 16 
+            RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("Excel.Application\\CurVer");
+            if (key != null)
+            {
+                string curver = "";
+                try
+                {
+                    curver = (String)key.GetValue(string.Empty);
+                }
+                catch
+                {
+                    curver = "";
+                }
+
+                if (curver.IndexOf("Excel.Application.") != -1)
+                {
+                    // The last two characters of the CurVer value give the Excel
+                    // version. For example "Excel.Application.16" gives 16, which
+                    // is above 12, so the caption turns dark red. Unparsable
+                    // values count as 0 and leave it white.
+                    string pureVersion = curver.Substring(curver.Length - 2);
+                    int versionNumber = 0;
+                    try
+                    {
+                        versionNumber = Int32.Parse(pureVersion);
+                    }
+                    catch
+                    {
+                        versionNumber = 0;
+                    }
+                    if (versionNumber > 12)
+                    {
+                        tmpButton.Font.Color = System.Drawing.Color.DarkRed;
+                    }
+                }
+            }
+
+            if (s_predefinedmacro == 1)
+            {
+                tmpButton.OnAction = "SYTERIAClientInExcel_Click";
+            }
+            else
+            {
+                tmpButton.OnAction = "SYTERIAClientInExcel_Click_" + randomNumber.ToString();
+            }
+            return tmpButton;
         }
 
         /// <summary>
@@ -4003,7 +4180,10 @@ namespace SYTERIAClient
 
             this._hScrollValue = GetScrollPos(this.listView_label.Handle, SBS_HORZ);
 
-            this.listView_label.TopItem = listView_label.Items[e.Column];
+            if (listView_label.Items.Count > 0)
+            {
+                this.listView_label.TopItem = listView_label.Items[0];
+            }
 
             int index = e.Column;
             string columnHeader = this.listView_label.Columns[e.Column].Text;
