@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -125,10 +126,31 @@ namespace SYTERIAClient.Tests
             return File.ReadAllLines(Path.Combine(ExcelDir, fileName)).Select(l => l.Split('\t')).ToList();
         }
 
+        /// <summary>The workbooks of the running Excel instances, as the export finds them.</summary>
+        public List<Excel.Workbook> Workbooks
+        {
+            get { return MSExcelWorkbookRunningInstances.Enum().Cast<Excel.Workbook>().ToList(); }
+        }
+
+        /// <summary>Clicks an entry of an export menu.</summary>
+        public void Export(string menu, int entry)
+        {
+            ContextMenuStrip strip = Get<ContextMenuStrip>(menu + "_contextMenuStrip_writeToExcel");
+            Call(menu + "_contextMenuStrip_writeToExcel_ItemClicked", strip, new ToolStripItemClickedEventArgs(strip.Items[entry]));
+        }
+
         public void Dispose()
         {
             closer.Stop();
             Form.Dispose();
+            foreach (Excel.Workbook workbook in Workbooks)
+            {
+                workbook.Application.Quit();
+            }
+            if (Directory.Exists(ExcelDir))
+            {
+                Directory.Delete(ExcelDir, true);
+            }
         }
     }
 }
