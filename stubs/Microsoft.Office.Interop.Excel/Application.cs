@@ -111,18 +111,6 @@ namespace Microsoft.Office.Interop.Excel
             return wb;
         }
 
-        public int Count { get { return List.Count; } }
-
-        public Workbook this[object index]
-        {
-            get
-            {
-                string name = index as string;
-                if (name != null) return List.Find(w => w.Name == name);
-                return List[Convert.ToInt32(index) - 1];
-            }
-        }
-
         public IEnumerator GetEnumerator() { return List.GetEnumerator(); }
     }
 
@@ -141,7 +129,6 @@ namespace Microsoft.Office.Interop.Excel
         public string FullName { get { return Name; } }
         public Application Application { get; private set; }
         public Sheets Worksheets { get; private set; }
-        public Sheets Sheets { get { return Worksheets; } }
         public object ActiveSheet { get; internal set; }
         public Microsoft.Vbe.Interop.VBProject VBProject { get; private set; }
 

@@ -47,7 +47,7 @@ namespace Microsoft.Office.Interop.Excel
             }
             File.WriteAllText(baseName + ".tsv", text.ToString());
 
-            if (sheet.ButtonList.Count > 0)
+            if (sheet.ButtonList.List.Count > 0)
             {
                 StringBuilder buttons = new StringBuilder();
                 foreach (Button b in sheet.ButtonList.List)

@@ -1,6 +1,5 @@
 // Stand-in for the VBA project interop assembly, Microsoft.Vbe.Interop (part of the Excel host
 // program; cannot run here). Only the members SYTERIAClient calls to add a macro module.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace Microsoft.Vbe.Interop
@@ -17,7 +16,7 @@ namespace Microsoft.Vbe.Interop
         public VBComponents VBComponents { get; private set; }
     }
 
-    public class VBComponents : IEnumerable
+    public class VBComponents
     {
         private readonly Microsoft.Office.Interop.Excel.Workbook _book;
         private readonly List<VBComponent> _list = new List<VBComponent>();
@@ -32,10 +31,6 @@ namespace Microsoft.Vbe.Interop
             _list.Add(component);
             return component;
         }
-
-        public int Count { get { return _list.Count; } }
-
-        public IEnumerator GetEnumerator() { return _list.GetEnumerator(); }
     }
 
     public class VBComponent
