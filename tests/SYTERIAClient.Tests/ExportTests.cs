@@ -34,10 +34,12 @@ namespace SYTERIAClient.Tests
                 Assert.Contains("periodTo = \"2023-12-01\"", macro);
                 Assert.Contains("exportType = \"data\"", macro);
 
-                // A second Excel runs: "current cursor-position" asks which, and writes at its active cell.
+                // A second Excel runs and holds a third, active workbook: "current cursor-position"
+                // asks which, and writes at the active cell of the picked one, the second.
                 ui.Export("data", 2);
                 Excel.Workbook second = ui.Workbooks[1];
                 ((Excel.Worksheet)second.ActiveSheet).Range["C5"].Select();
+                Excel.Workbook third = second.Application.Workbooks.Add();
                 ui.Answer = dialog =>
                 {
                     dialog.Controls.OfType<GroupBox>().Single().Controls.OfType<RadioButton>().ElementAt(1).PerformClick();
@@ -49,6 +51,9 @@ namespace SYTERIAClient.Tests
                 Assert.Equal("Period", rows[4][3]);
                 Assert.Contains("buttonRowNum = \"5\"", File.ReadAllText(Path.Combine(ui.ExcelDir, second.Name + "_Module2.bas")));
 
+                Assert.False(File.Exists(Path.Combine(ui.ExcelDir, third.Name + "_Sheet1.buttons.tsv")));
+
+                third.Activate();
                 ui.Export("data", 1);
                 rows = ui.Sheet(second.Name + "_Sheet2.tsv");
                 Assert.Equal(new[] { "", "Period", "DE_CPI_M", "DE_GDP_Q" }, rows[0]);

@@ -1969,23 +1969,7 @@ namespace SYTERIAClient
             }
             finally
             {
-                // The COM references are released and the garbage collector runs with finalizers
-                // so that this process holds no references to the Excel instance, which keeps
-                // running under user control.
-                if (oWB != null && Marshal.IsComObject(oWB))
-                {
-                    Marshal.ReleaseComObject(oWB);
-                }
-
-                if (xlApp != null && Marshal.IsComObject(xlApp))
-                {
-                    Marshal.ReleaseComObject(xlApp);
-                }
-
-                // Force garbage collector cleaning
-                GC.Collect();
-                // Calls garbage collector and waits it to do its job
-                GC.WaitForPendingFinalizers();
+                releaseExcel(xlApp, oWB);
             }
 
             DateTime e1 = DateTime.Now;
@@ -1996,9 +1980,9 @@ namespace SYTERIAClient
         /// Writes a data or metadata export to Excel and adds a button that calls the Excel add-in.
         /// p_distList is the table plus the three-row trailer (empty row, time-stamp row, empty row)
         /// that both callers append. "Write to new workbook" starts a new Excel. "Write to current
-        /// cursor-position" targets the active cell, and "Write to new sheet" cell A1 of a new sheet in
-        /// the active workbook, of a running Excel instance (MyDialog picks one of several) or of a
-        /// new Excel when none runs. As in writeToPivot, the button goes over the target cell and the
+        /// cursor-position" targets the active cell, and "Write to new sheet" cell A1 of a new sheet, in
+        /// the open workbook (MyDialog picks one of several), which is activated, or in a new Excel
+        /// when none runs. As in writeToPivot, the button goes over the target cell and the
         /// table one column right of it, from its row.
         /// </summary>
         public void writeToExcel(List<List<string>> p_distList,
@@ -2035,8 +2019,9 @@ namespace SYTERIAClient
                     }
                     if (excelInstances.Count != 0)
                     {
-                        xlApp = ((Excel.Workbook)excelInstances[chosenInstance]).Application;
-                        oWB = xlApp.ActiveWorkbook;
+                        oWB = (Excel.Workbook)excelInstances[chosenInstance];
+                        oWB.Activate();
+                        xlApp = oWB.Application;
                         if (choice.Equals("Write to new sheet"))
                         {
                             oWB.Worksheets.Add(Missing.Value, Missing.Value, Missing.Value, Missing.Value);
@@ -2137,6 +2122,34 @@ namespace SYTERIAClient
                                     System.Windows.Forms.MessageBoxButtons.OK,
                                     System.Windows.Forms.MessageBoxIcon.Error);
             }
+            finally
+            {
+                releaseExcel(xlApp, oWB);
+            }
+        }
+
+        /// <summary>
+        /// The COM references are released and the garbage collector runs with finalizers
+        /// so that this process holds no references to the Excel instance, which keeps
+        /// running under user control.
+        /// </summary>
+        private void releaseExcel(Microsoft.Office.Interop.Excel.Application xlApp,
+                                  Microsoft.Office.Interop.Excel.Workbook oWB)
+        {
+            if (oWB != null && Marshal.IsComObject(oWB))
+            {
+                Marshal.ReleaseComObject(oWB);
+            }
+
+            if (xlApp != null && Marshal.IsComObject(xlApp))
+            {
+                Marshal.ReleaseComObject(xlApp);
+            }
+
+            // Force garbage collector cleaning
+            GC.Collect();
+            // Calls garbage collector and waits it to do its job
+            GC.WaitForPendingFinalizers();
         }
 
         /// <summary>
