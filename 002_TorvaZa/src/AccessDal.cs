@@ -37,7 +37,19 @@ namespace TorvaZa
             // queries on this connection are cut off by the server.
             OdbcCommand OdbcCom = DbConnection.CreateCommand();
             OdbcCom.CommandText = "set statement_timeout=299000;";
-            OdbcCom.ExecuteReader();
+            try
+            {
+                OdbcCom.ExecuteReader().Close();
+            }
+            catch
+            {
+                DbConnection.Close();
+                throw;
+            }
+            finally
+            {
+                OdbcCom.Dispose();
+            }
             return DbConnection;
         }
             /// <summary>
@@ -99,6 +111,8 @@ namespace TorvaZa
                 string m = ex.Message;
                 m = "timeseriesdata returned error:\n\n" + m;
                 MessageBox.Show(m, "SYTERIA-Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                dcommand.Dispose();
+                conn.Close();
                 return new List<List<string>>();
             }
 
@@ -333,6 +347,8 @@ namespace TorvaZa
                 string m = ex.Message;
                 m = "timeseriesmetadata returned error:\n\n" + m;
                 MessageBox.Show(m, "SYTERIA-Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                dcommand.Dispose();
+                conn.Close();
                 return new List<List<string>>();
             }
 
@@ -502,6 +518,8 @@ namespace TorvaZa
                 string m = ex.Message;
                 m = "timeseriesdata_full returned error:\n\n" + m;
                 MessageBox.Show(m, "SYTERIA-Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                dcommand.Dispose();
+                conn.Close();
                 return new List<object>();
             }
             // Lets Excel process UI messages while the query result is read, so the host stays

@@ -248,14 +248,21 @@ namespace SYTERIAClient
             if (progressBar.Value == 100)
             {
                 Rectangle bg = new Rectangle(0, 0, progressBar.Width, progressBar.Height);
-                progressBar.CreateGraphics().FillRectangle(Brushes.Green, bg);
+                using (Graphics graphics = progressBar.CreateGraphics())
+                {
+                    graphics.FillRectangle(Brushes.Green, bg);
+                }
             }
             // For example, Value 37 with Maximum 100 gives "37%".
             int per = (int)(((double)progressBar.Value / (double)progressBar.Maximum)
                 * 100);
-            progressBar.CreateGraphics().DrawString(per.ToString() + "%",
-                new Font("Arial", (float)8.25, FontStyle.Regular), Brushes.Black,
-                new PointF(progressBar.Width / 2 - 10, progressBar.Height / 2 - 7));
+            using (Graphics graphics = progressBar.CreateGraphics())
+            using (Font font = new Font("Arial", (float)8.25, FontStyle.Regular))
+            {
+                graphics.DrawString(per.ToString() + "%",
+                    font, Brushes.Black,
+                    new PointF(progressBar.Width / 2 - 10, progressBar.Height / 2 - 7));
+            }
         }
 
         /// <summary>
@@ -712,6 +719,8 @@ namespace SYTERIAClient
             // Hook up the Elapsed event for the timer. 
 
             aTimer.Elapsed += OnTimedEvent;
+            // Elapsed is raised on the UI thread, which owns the status bar.
+            aTimer.SynchronizingObject = this;
             aTimer.AutoReset = true;
             aTimer.Enabled = true;
         }
@@ -3225,8 +3234,6 @@ namespace SYTERIAClient
         /// </summary>
         public void simple_search_go_Btn_Click(object sender, EventArgs e)
         {
-            s_simple_search_DbCommand = null;
-            s_simple_search_DbConnection = null;
             string input_Str = this.search_input.Text.Trim();
             if (input_Str.Length == 0)
             {
@@ -3243,6 +3250,8 @@ namespace SYTERIAClient
             arguments[0] = input_Str;
             if (!myWorker.IsBusy)
             {
+                s_simple_search_DbCommand = null;
+                s_simple_search_DbConnection = null;
                 statusPanel.Text = "Simple search is running...";
 
                 simple_search_go.Enabled = false;
@@ -3312,7 +3321,19 @@ namespace SYTERIAClient
             // PostgreSQL statement_timeout is in milliseconds: 299000 ms is 4 minutes 59 seconds
             // for this session.
             myDbCommand.CommandText = "set statement_timeout=299000;";
-            myDbCommand.ExecuteReader();
+            try
+            {
+                myDbCommand.ExecuteReader().Close();
+            }
+            catch
+            {
+                myDbConnection.Close();
+                throw;
+            }
+            finally
+            {
+                myDbCommand.Dispose();
+            }
 
             myDbCommand = myDbConnection.CreateCommand();
             this.s_simple_search_DbConnection = myDbConnection;
@@ -3372,60 +3393,65 @@ namespace SYTERIAClient
                 return resultList4_list;
             }
 
-            int numberOfColumns = myDbReader.FieldCount;
-            List<string> dbReaderRow_list =
-                new List<string>();
-            for (int col_index = 0; col_index < numberOfColumns; col_index++)
+            try
             {
-                dbReaderRow_list.Add(myDbReader.GetName(col_index));
-            }
-            resultList4_list.Add(dbReaderRow_list);
-
-            while (myDbReader.Read())
-            {
-                resultList4_line =
+                int numberOfColumns = myDbReader.FieldCount;
+                List<string> dbReaderRow_list =
                     new List<string>();
                 for (int col_index = 0; col_index < numberOfColumns; col_index++)
                 {
-                    object value = null;
-                    if (!myDbReader.IsDBNull(col_index))
-                    {
-                        value = myDbReader.GetValue(col_index);
-                    }
-                    string str = "";
-                    if (value != null)
-                    {
-                        // Only string, DateTime (as yyyy-MM-dd) and double values are converted.
-                        // Every other type becomes "".
-                        var type = value.GetType().ToString();
-
-                        if (type.Equals("System.String"))
-                        {
-                            str = value.ToString();
-                        }
-                        else if (type.Equals("System.DateTime"))
-                        {
-                            var format = "yyyy-MM-dd";
-                            str = ((DateTime)value).ToString(format);
-                        }
-                        else if (type.Equals("System.Double"))
-                        {
-                            str = ((Double)value).ToString();
-                        }
-                    }
-                    // A row whose first column is empty is dropped entirely.
-                    if (col_index == 0 && str.Length == 0) { break; }
-                    resultList4_line.Add(str);
+                    dbReaderRow_list.Add(myDbReader.GetName(col_index));
                 }
-                if (resultList4_line.Count > 0)
+                resultList4_list.Add(dbReaderRow_list);
+
+                while (myDbReader.Read())
                 {
-                    resultList4_list.Add(resultList4_line);
+                    resultList4_line =
+                        new List<string>();
+                    for (int col_index = 0; col_index < numberOfColumns; col_index++)
+                    {
+                        object value = null;
+                        if (!myDbReader.IsDBNull(col_index))
+                        {
+                            value = myDbReader.GetValue(col_index);
+                        }
+                        string str = "";
+                        if (value != null)
+                        {
+                            // Only string, DateTime (as yyyy-MM-dd) and double values are converted.
+                            // Every other type becomes "".
+                            var type = value.GetType().ToString();
+
+                            if (type.Equals("System.String"))
+                            {
+                                str = value.ToString();
+                            }
+                            else if (type.Equals("System.DateTime"))
+                            {
+                                var format = "yyyy-MM-dd";
+                                str = ((DateTime)value).ToString(format);
+                            }
+                            else if (type.Equals("System.Double"))
+                            {
+                                str = ((Double)value).ToString();
+                            }
+                        }
+                        // A row whose first column is empty is dropped entirely.
+                        if (col_index == 0 && str.Length == 0) { break; }
+                        resultList4_line.Add(str);
+                    }
+                    if (resultList4_line.Count > 0)
+                    {
+                        resultList4_list.Add(resultList4_line);
+                    }
                 }
             }
-
-            myDbReader.Close();
-            myDbCommand.Dispose();
-            myDbConnection.Close();
+            finally
+            {
+                myDbReader.Close();
+                myDbCommand.Dispose();
+                myDbConnection.Close();
+            }
             s_simple_search_DbCommand = null;
             return resultList4_list;
         }
@@ -4899,11 +4925,13 @@ namespace SYTERIAClient
         {
             //deactive all menuitems
             MenuItem selected = (MenuItem)sender;
-            // Clears the check marks of every item in the Options menu.
+            // Clears the check marks of every item in the Options menu; Use Predefined Macro
+            // keeps the one its setting gives.
             for (int i = 0; i < Menu.MenuItems[0].MenuItems.Count; i++)
             {
                 Menu.MenuItems[0].MenuItems[i].Checked = false;
             }
+            Menu.MenuItems[0].MenuItems[2].Checked = (s_predefinedmacro == 1);
             if (selected.Text.StartsWith("&Bigger"))
             {
                 float size = this.search_input.Font.Size;
@@ -4942,7 +4970,8 @@ namespace SYTERIAClient
                              treeView_selection.Font.Unit);
             }
 
-            if (selected.Text.StartsWith("&Smaller"))
+            // A font of 2 points or less is not made smaller; its size would drop to zero or below.
+            if (selected.Text.StartsWith("&Smaller") && this.search_input.Font.SizeInPoints > 2.0F)
             {
                 float size = this.search_input.Font.SizeInPoints;
                 size -= 2.0F;

@@ -28,7 +28,19 @@ namespace WindowsFormsSYTERIAClient
             
 			OdbcCommand odbccommand = dbconnection.CreateCommand();
 			odbccommand.CommandText = "set statement_timeout=299000;";
-			OdbcDataReader odbcdatareader = odbccommand.ExecuteReader();
+			try
+			{
+				odbccommand.ExecuteReader().Close();
+			}
+			catch
+			{
+				dbconnection.Close();
+				throw;
+			}
+			finally
+			{
+				odbccommand.Dispose();
+			}
             
 			return dbconnection;
         }
@@ -69,6 +81,8 @@ namespace WindowsFormsSYTERIAClient
 				m = "topics returned error:\n\n" + m;
 				MessageBox.Show(m, "SYTERIA Excel Client Info."
 				  , MessageBoxButtons.OK, MessageBoxIcon.Error);
+				odbccommand.Dispose();
+				dbconnection.Close();
                 return new List<TreeNode>();
             }
             
@@ -152,6 +166,8 @@ namespace WindowsFormsSYTERIAClient
 				text = "nextlevel returned error:\n\n" + text;
 				MessageBox.Show(text, "SYTERIA Excel Client Info."
 				  , MessageBoxButtons.OK, MessageBoxIcon.Error);
+				odbccommand.Dispose();
+				dbconnection.Close();
 				return list;
 			}
 			
@@ -246,6 +262,8 @@ namespace WindowsFormsSYTERIAClient
 				m = "selection returned error:\n\n" + m;
 				MessageBox.Show(m, "SYTERIA Excel Client Info."
 				  , MessageBoxButtons.OK, MessageBoxIcon.Error);
+				odbccommand.Dispose();
+				dbconnection.Close();
 				return list;
 			}
 			
@@ -349,6 +367,8 @@ namespace WindowsFormsSYTERIAClient
 				text2 = "listseries returned error:\n\n" + text2;
 				MessageBox.Show(text2, "SYTERIA Excel Client Info."
 				  , MessageBoxButtons.OK, MessageBoxIcon.Error);
+				odbccommand.Dispose();
+				dbconnection.Close();
 				return new List<List<string>>();
 			}
 			
@@ -382,6 +402,8 @@ namespace WindowsFormsSYTERIAClient
 						text2 = "listseries returned error:\n\n" + text2;
 						MessageBox.Show(text2, "SYTERIA Excel Client Info."
 						  , MessageBoxButtons.OK, MessageBoxIcon.Error);
+						odbccommand.Dispose();
+						dbconnection.Close();
 						return new List<List<string>>();
 					}
 				}
@@ -459,6 +481,8 @@ namespace WindowsFormsSYTERIAClient
 				m = "timeseriesdata returned error:\n\n" + m;
 				MessageBox.Show(m, "SYTERIA Excel Client Info."
 				  , MessageBoxButtons.OK, MessageBoxIcon.Error);
+				odbccommand.Dispose();
+				dbconnection.Close();
                 return new List<List<string>>();
             }
 
@@ -612,7 +636,9 @@ namespace WindowsFormsSYTERIAClient
 						m = "timeseriesmetadata returned error:\n\n" + m;
 						MessageBox.Show(m, "SYTERIA Excel Client Info."
 						  , MessageBoxButtons.OK, MessageBoxIcon.Error);
-                        return new List<List<string>>();
+						odbccommand.Dispose();
+						dbconnection.Close();
+                        return list;
                     }
                     int nFields = odbcdatareader.FieldCount;
                     if (!flag)
@@ -701,6 +727,8 @@ namespace WindowsFormsSYTERIAClient
 				m = "timeseriesdata_full returned error:\n\n" + m;
 				MessageBox.Show(m, "SYTERIA Excel Client Info."
 				  , MessageBoxButtons.OK, MessageBoxIcon.Error);
+				odbccommand.Dispose();
+				dbconnection.Close();
                 return new List<Object>();
             }
             System.Windows.Forms.Application.DoEvents();
