@@ -11,7 +11,7 @@ namespace TorvaZa.Tests
     /// <summary>
     /// TorvaZa as Excel reaches it: the add-in started on a fresh Excel stand-in, and its COM object
     /// called as the export button's macro calls it. Needs the syteria DSN
-    /// (001_SYTERIAClient/db/setup.sh) and a display (xvfb-run). Every test starts its own add-in on
+    /// (SYTERIAClient/db/setup.sh) and a display (xvfb-run). Every test starts its own add-in on
     /// its own Excel window, so the static pane registry and Globals do not tie tests together.
     /// </summary>
     public class AddInTests
