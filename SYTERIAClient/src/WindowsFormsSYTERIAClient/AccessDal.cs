@@ -67,8 +67,8 @@ namespace WindowsFormsSYTERIAClient
 			OdbcCommand odbccommand = dbconnection.CreateCommand();
 			OdbcDataReader odbcdatareader = null;
 
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
+			List<string> idList = new List<string>();
+			List<string> txList = new List<string>();
             
 			odbccommand.CommandText = "select * from mb_topics();";
 			try
@@ -92,17 +92,17 @@ namespace WindowsFormsSYTERIAClient
 
             while (odbcdatareader.Read())
             {
-                object obj = odbcdatareader.GetValue(0);
-                object obj2 = odbcdatareader.GetValue(1);
+                object id_object = odbcdatareader.GetValue(0);
+                object tx_object = odbcdatareader.GetValue(1);
                 id = null;
                 tx = null;
-                if (obj != null)
+                if (id_object != null)
                 {
-                    id = obj.ToString();
+                    id = id_object.ToString();
                 }
-                if (obj2 != null)
+                if (tx_object != null)
                 {
-                    tx = obj2.ToString();
+                    tx = tx_object.ToString();
                 }
                 if (id != null && tx != null)
                 {
@@ -118,8 +118,8 @@ namespace WindowsFormsSYTERIAClient
                     }
                     if (id.Length != 0)
                     {
-                        list.Add(id);
-                        list2.Add(tx);
+                        idList.Add(id);
+                        txList.Add(tx);
                     }
                 }
             }
@@ -127,17 +127,17 @@ namespace WindowsFormsSYTERIAClient
             odbccommand.Dispose();
 			dbconnection.Close();
 
-            List<TreeNode> list3 = new List<TreeNode>();
-            for (int i = 0; i < list.Count; i++)
+            List<TreeNode> treeNodeList = new List<TreeNode>();
+            for (int i = 0; i < idList.Count; i++)
             {
-                 id = list[i];
-                 tx = list2[i];
+                 id = idList[i];
+                 tx = txList[i];
                  TreeNode treeNode = new TreeNode(id);
                  treeNode.Name = id;
                  treeNode.Text = tx;
-                 list3.Add(treeNode);
+                 treeNodeList.Add(treeNode);
             }
-			return list3;
+			return treeNodeList;
         }
 
 
@@ -145,16 +145,15 @@ namespace WindowsFormsSYTERIAClient
 		public List<TreeNode> getNextLevelFromDB(string p_identifer, string p_odbc_name, System.Drawing.Font p_treeFont)
 		{
 			string id = p_identifer.Trim();
-			List<TreeNode> list = new List<TreeNode>();
+			List<TreeNode> treeNodeList = new List<TreeNode>();
 			OdbcConnection dbconnection = getDBConnection(p_odbc_name);
 			if (dbconnection == null)
 			{
-				return list;
+				return treeNodeList;
 			}
 			OdbcCommand odbccommand = dbconnection.CreateCommand();
 			OdbcDataReader odbcdatareader = null;
-			string str = "select * from mb_nextlevel_zmq(" + id + ");";
-			odbccommand.CommandText = str;
+			odbccommand.CommandText = "select * from mb_nextlevel_zmq(" + id + ");";
 			try
 			{
 				odbcdatareader = odbccommand.ExecuteReader();
@@ -162,13 +161,13 @@ namespace WindowsFormsSYTERIAClient
 			}
 			catch (Exception ex)
 			{
-				string text = ex.Message;
-				text = "nextlevel returned error:\n\n" + text;
-				MessageBox.Show(text, "SYTERIA Excel Client Info."
+				string m = ex.Message;
+				m = "nextlevel returned error:\n\n" + m;
+				MessageBox.Show(m, "SYTERIA Excel Client Info."
 				  , MessageBoxButtons.OK, MessageBoxIcon.Error);
 				odbccommand.Dispose();
 				dbconnection.Close();
-				return list;
+				return treeNodeList;
 			}
 			
 			string oi;
@@ -211,46 +210,42 @@ namespace WindowsFormsSYTERIAClient
 						{
 							if (Convert.ToInt32(oi) < 0)
 							{
-								Font font = new Font(p_treeFont, FontStyle.Italic);
-								treeNode.NodeFont = font;
+								treeNode.NodeFont = new Font(p_treeFont, FontStyle.Italic);
 							}
 						}
 						else if (Convert.ToInt32(oi) < 0)
 						{
-							Font font2 = new Font(p_treeFont, FontStyle.Italic);
-							treeNode.NodeFont = font2;
+							treeNode.NodeFont = new Font(p_treeFont, FontStyle.Italic);
 						}
 						else
 						{
-							Font font3 = new Font(p_treeFont, FontStyle.Regular);
-							treeNode.NodeFont = font3;
+							treeNode.NodeFont = new Font(p_treeFont, FontStyle.Regular);
 						}
-						list.Add(treeNode);
+						treeNodeList.Add(treeNode);
 					}
 				}
 			}
 			odbcdatareader.Close();
 			odbccommand.Dispose();
 			dbconnection.Close();
-			return list;
+			return treeNodeList;
 		}
 
 		
         public List<Object> getSelectionFromDB(string p_idValuesPathStr, string p_odbc_name)
         {
-            List<Object> list = new List<Object>();
-            List<string> list2 = new List<string>();
-            List<string> list3 = new List<string>();
-            List<List<string>> list4 = new List<List<string>>();
-            List<List<string>> list5 = new List<List<string>>();
+            List<Object> resultList = new List<Object>();
+            List<string> dim_texts = new List<string>();
+            List<string> dim_ids = new List<string>();
+            List<List<string>> value_texts_list = new List<List<string>>();
+            List<List<string>> value_ids_list = new List<List<string>>();
             OdbcConnection dbconnection = getDBConnection(p_odbc_name);
 			if (dbconnection == null)
 			{
-				return list;
+				return resultList;
 			}
 			OdbcCommand odbccommand = dbconnection.CreateCommand();
-            string text = "select * from mb_selection_zmq(" + p_idValuesPathStr + ");";
-            odbccommand.CommandText = text;
+            odbccommand.CommandText = "select * from mb_selection_zmq(" + p_idValuesPathStr + ");";
             OdbcDataReader odbcdatareader;
 			try
 			{
@@ -264,7 +259,7 @@ namespace WindowsFormsSYTERIAClient
 				  , MessageBoxButtons.OK, MessageBoxIcon.Error);
 				odbccommand.Dispose();
 				dbconnection.Close();
-				return list;
+				return resultList;
 			}
 			
 			int nFields = odbcdatareader.FieldCount;
@@ -272,22 +267,22 @@ namespace WindowsFormsSYTERIAClient
             {
                 string s = "";
                 bool newone = false;
-                List<string> list6 = new List<string>();
-                int num = -1;
+                List<string> values = new List<string>();
+                int dimIndex = -1;
                 for (int i = 0; i < nFields; i++)
                 {
-                    object @object = odbcdatareader.GetValue(i);
+                    object value_object = odbcdatareader.GetValue(i);
                     s = "";
-                    if (@object != null)
+                    if (value_object != null)
                     {
-                        s = @object.ToString();
+                        s = value_object.ToString();
                     }
                     if (i == 0)
                     {
-                        num = list3.IndexOf(s);
-                        if (num == -1)
+                        dimIndex = dim_ids.IndexOf(s);
+                        if (dimIndex == -1)
                         {
-                            list3.Add(s);
+                            dim_ids.Add(s);
                             newone = true;
                         }
                     }
@@ -295,37 +290,37 @@ namespace WindowsFormsSYTERIAClient
                     {
                         if (newone)
                         {
-                            list2.Add(s);
+                            dim_texts.Add(s);
                         }
                     }
                     else if (i == 2)
                     {
                         if (newone)
                         {
-                            list6 = new List<string>();
-                            list6.Add(s);
-                            list5.Add(list6);
+                            values = new List<string>();
+                            values.Add(s);
+                            value_ids_list.Add(values);
                         }
                         else
                         {
-                            list6 = list5[num];
-                            list6.Add(s);
-                            list5[num] = list6;
+                            values = value_ids_list[dimIndex];
+                            values.Add(s);
+                            value_ids_list[dimIndex] = values;
                         }
                     }
                     else if (i == 3)
                     {
                         if (newone)
                         {
-                            list6 = new List<string>();
-                            list6.Add(s);
-                            list4.Add(list6);
+                            values = new List<string>();
+                            values.Add(s);
+                            value_texts_list.Add(values);
                         }
                         else
                         {
-                            list6 = list4[num];
-                            list6.Add(s);
-                            list4[num] = list6;
+                            values = value_texts_list[dimIndex];
+                            values.Add(s);
+                            value_texts_list[dimIndex] = values;
                         }
                     }
                 }
@@ -333,19 +328,19 @@ namespace WindowsFormsSYTERIAClient
             odbcdatareader.Close();
             odbccommand.Dispose();
 			dbconnection.Close();
-            list.Add(list2);
-            list.Add(list3);
-            list.Add(list4);
-            list.Add(list5);
-            return list;
+            resultList.Add(dim_texts);
+            resultList.Add(dim_ids);
+            resultList.Add(value_texts_list);
+            resultList.Add(value_ids_list);
+            return resultList;
         }
 
 
 
 		public List<List<string>> getShowTSFromDB(List<string> p_idValuesStrList, string p_odbc_name)
 		{
-			List<List<string>> list = new List<List<string>>();
-			List<string> list2 = new List<string>();
+			List<List<string>> resultList = new List<List<string>>();
+			List<string> row = new List<string>();
 			OdbcConnection dbconnection = getDBConnection(p_odbc_name);
 			if (dbconnection == null)
 			{
@@ -354,18 +349,17 @@ namespace WindowsFormsSYTERIAClient
 			
 			OdbcCommand odbccommand = dbconnection.CreateCommand();
 			OdbcDataReader odbcdatareader = null;
-			string text = p_idValuesStrList[0];
-			string str = "select * from mb_listseries_zmq(" + text + ");";
-			odbccommand.CommandText = str;
+			string idValuesStr = p_idValuesStrList[0];
+			odbccommand.CommandText = "select * from mb_listseries_zmq(" + idValuesStr + ");";
 			try
 			{
 				odbcdatareader = odbccommand.ExecuteReader();
 			}
 			catch (Exception ex)
 			{
-				string text2 = ex.Message;
-				text2 = "listseries returned error:\n\n" + text2;
-				MessageBox.Show(text2, "SYTERIA Excel Client Info."
+				string m = ex.Message;
+				m = "listseries returned error:\n\n" + m;
+				MessageBox.Show(m, "SYTERIA Excel Client Info."
 				  , MessageBoxButtons.OK, MessageBoxIcon.Error);
 				odbccommand.Dispose();
 				dbconnection.Close();
@@ -373,34 +367,33 @@ namespace WindowsFormsSYTERIAClient
 			}
 			
 			int nFields = odbcdatareader.FieldCount;
-			List<string> list3 = new List<string>();
+			List<string> header = new List<string>();
 			int i;
 			for (i = 0; i < nFields; i++)
 			{
-				list3.Add(odbcdatareader.GetName(i));
+				header.Add(odbcdatareader.GetName(i));
 			}
-			list.Add(list3);
+			resultList.Add(header);
 			for (i = 0; i < p_idValuesStrList.Count; i++)
 			{
 				if (i > 0)
 				{
-					text = p_idValuesStrList[i];
-					if (text.Length == 0)
+					idValuesStr = p_idValuesStrList[i];
+					if (idValuesStr.Length == 0)
 					{
 						continue;
 					}
 					odbcdatareader.Close();
-					str = "select * from mb_listseries_zmq(" + text + ");";
-					odbccommand.CommandText = str;
+					odbccommand.CommandText = "select * from mb_listseries_zmq(" + idValuesStr + ");";
 					try
 					{
 						odbcdatareader = odbccommand.ExecuteReader();
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						string text2 = ex2.Message;
-						text2 = "listseries returned error:\n\n" + text2;
-						MessageBox.Show(text2, "SYTERIA Excel Client Info."
+						string m = ex.Message;
+						m = "listseries returned error:\n\n" + m;
+						MessageBox.Show(m, "SYTERIA Excel Client Info."
 						  , MessageBoxButtons.OK, MessageBoxIcon.Error);
 						odbccommand.Dispose();
 						dbconnection.Close();
@@ -409,8 +402,8 @@ namespace WindowsFormsSYTERIAClient
 				}
 				while (odbcdatareader.Read())
 				{
-					list2 = new List<string>();
-					string text3 = "";
+					row = new List<string>();
+					string cell = "";
 					for (int j = 0; j < nFields; j++)
 					{
 						object obj = null;
@@ -418,50 +411,50 @@ namespace WindowsFormsSYTERIAClient
 						{
 							obj = odbcdatareader.GetValue(j);
 						}
-						text3 = "";
+						cell = "";
 						if (obj != null)
 						{
-							string text4 = obj.GetType().ToString();
-							if (text4.Equals("System.String"))
+							string typeName = obj.GetType().ToString();
+							if (typeName.Equals("System.String"))
 							{
-								text3 = obj.ToString();
+								cell = obj.ToString();
 							}
-							else if (text4.Equals("System.DateTime"))
+							else if (typeName.Equals("System.DateTime"))
 							{
 								string format = "yyyy-MM-dd";
-								text3 = ((DateTime)obj).ToString(format);
+								cell = ((DateTime)obj).ToString(format);
 							}
-							else if (text4.Equals("System.Double"))
+							else if (typeName.Equals("System.Double"))
 							{
-								text3 = ((double)obj).ToString();
+								cell = ((double)obj).ToString();
 							}
 						}
-						if (j == 0 && text3.Length == 0)
+						if (j == 0 && cell.Length == 0)
 						{
 							break;
 						}
-						list2.Add(text3);
+						row.Add(cell);
 					}
-					if (list2.Count > 0)
+					if (row.Count > 0)
 					{
-						list.Add(list2);
+						resultList.Add(row);
 					}
 				}
 			}
 			odbcdatareader.Close();
 			odbccommand.Dispose();
 			dbconnection.Close();
-			return list;
+			return resultList;
 		}
 
 
         public List<List<string>> getDataFromDB(string p_identifer, string p_periodType, string p_odbc_name)
         {
-            List<List<string>> list = new List<List<string>>();
-            List<string> list2 = new List<string>();
+            List<List<string>> resultList = new List<List<string>>();
+            List<string> row = new List<string>();
             if (p_identifer == null || p_identifer.Length == 0)
             {
-                return list;
+                return resultList;
             }
 			OdbcConnection dbconnection = getDBConnection(p_odbc_name);
 			if (dbconnection == null)
@@ -492,26 +485,26 @@ namespace WindowsFormsSYTERIAClient
             int counter = 0;
             while (odbcdatareader.Read())
             {
-                list2 = new List<string>();
-                string text = "";
+                row = new List<string>();
+                string cell = "";
                 for (int i = 0; i < nFields; i++)
                 {
-                    object @object = odbcdatareader.GetValue(i);
-                    text = "";
-                    if (@object != null)
+                    object value_object = odbcdatareader.GetValue(i);
+                    cell = "";
+                    if (value_object != null)
                     {
-                        string text2 = @object.GetType().ToString();
-                        if (text2.Equals("System.String"))
+                        string typeName = value_object.GetType().ToString();
+                        if (typeName.Equals("System.String"))
                         {
-                            text = @object.ToString();
+                            cell = value_object.ToString();
                         } 
-                        else if (text2.Equals("System.DateTime"))
+                        else if (typeName.Equals("System.DateTime"))
                         {
                             string format = "yyyy-MM-dd";
-                            text = ((DateTime)@object).ToString(format);
-                            if (text != null && text.Length != 0)
+                            cell = ((DateTime)value_object).ToString(format);
+                            if (cell != null && cell.Length != 0)
                             {
-                                int ye = int.Parse(text.Substring(0, 4));
+                                int ye = int.Parse(cell.Substring(0, 4));
                                 if (ye_prev != 0 && ye - ye_prev > 1)
                                 {
                                     for (int yei = ye_prev + 1; yei < ye; yei++)
@@ -556,11 +549,11 @@ namespace WindowsFormsSYTERIAClient
                                                 {
                                                     dat = yei.ToString() + "-" + mou.ToString() + "-01";
                                                 }
-                                                List<string> list3 = new List<string>();
-                                                list3.Add(p_identifer);
-                                                list3.Add(dat);
-                                                list3.Add("");
-                                                list.Add(list3);
+                                                List<string> gapRow = new List<string>();
+                                                gapRow.Add(p_identifer);
+                                                gapRow.Add(dat);
+                                                gapRow.Add("");
+                                                resultList.Add(gapRow);
                                             }
                                         }
                                     }
@@ -568,63 +561,63 @@ namespace WindowsFormsSYTERIAClient
                                 ye_prev = ye;
                             }
                         }
-                        else if (text2.Equals("System.Double"))
+                        else if (typeName.Equals("System.Double"))
                         {
-                            text = ((double)@object).ToString();
+                            cell = ((double)value_object).ToString();
                         }
                     }
-                    if (i == 0 && text.Length == 0)
+                    if (i == 0 && cell.Length == 0)
                     {
                         break;
                     }
-                    list2.Add(text);
+                    row.Add(cell);
                 }
-                if (list2.Count > 0)
+                if (row.Count > 0)
                 {
                     counter++;
-                    list.Add(list2);
+                    resultList.Add(row);
                 }
             }
             odbcdatareader.Close();
             odbccommand.Dispose();
 			dbconnection.Close();
-			return list;
+			return resultList;
         }
 
 
 		
         public List<List<string>> getLabelMetaDataFromDB(string p_labelsStr, string p_odbc_name)
         {
-            List<List<string>> list = new List<List<string>>();
-            List<string> list2 = new List<string>();
+            List<List<string>> resultList = new List<List<string>>();
+            List<string> row = new List<string>();
             if (p_labelsStr != null && p_labelsStr.Length != 0)
             {
-                string[] array = new string[]
+                string[] separators = new string[]
                 {
                     ",",
                     " "
                 };
-				string[] array2 = p_labelsStr.Split(array, StringSplitOptions.RemoveEmptyEntries);
-				bool flag = false;
-                foreach (string p_odbc_nameAndLabelStr in array2)
+				string[] labels = p_labelsStr.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+				bool headerAdded = false;
+                foreach (string odbc_nameAndLabelStr in labels)
                 {
-					string p_odbc_name2 = p_odbc_name;
-                    string text = p_odbc_nameAndLabelStr;
-                    int num = 0;
-                    int num2 = 0;
-                    num = text.IndexOf(':', num2);
-                    if (num >= 0)
+					string m_odbc_name = p_odbc_name;
+                    string identifier = odbc_nameAndLabelStr;
+                    int idx = 0;
+                    int start = 0;
+                    idx = identifier.IndexOf(':', start);
+                    if (idx >= 0)
                     {
-                        p_odbc_name2 = p_odbc_nameAndLabelStr.Substring(num2, num - num2).Trim();
-                        text = p_odbc_nameAndLabelStr.Substring(num - num2 + 1).Trim();
+                        m_odbc_name = odbc_nameAndLabelStr.Substring(start, idx - start).Trim();
+                        identifier = odbc_nameAndLabelStr.Substring(idx - start + 1).Trim();
                     }
-					OdbcConnection dbconnection = getDBConnection(p_odbc_name2);
+					OdbcConnection dbconnection = getDBConnection(m_odbc_name);
 					if (dbconnection == null)
 					{
 						return new List<List<string>>();
 					}
 					OdbcCommand odbccommand = dbconnection.CreateCommand();
-					odbccommand.CommandText = "select * from mb_timeseriesmetadata_zmq('" + escapeLiteral(text) + "');";
+					odbccommand.CommandText = "select * from mb_timeseriesmetadata_zmq('" + escapeLiteral(identifier) + "');";
                     OdbcDataReader odbcdatareader;
 					try
 					{
@@ -638,23 +631,23 @@ namespace WindowsFormsSYTERIAClient
 						  , MessageBoxButtons.OK, MessageBoxIcon.Error);
 						odbccommand.Dispose();
 						dbconnection.Close();
-                        return list;
+                        return resultList;
                     }
                     int nFields = odbcdatareader.FieldCount;
-                    if (!flag)
+                    if (!headerAdded)
                     {
-                        List<string> list3 = new List<string>();
+                        List<string> header = new List<string>();
                         for (int i = 0; i < nFields; i++)
                         {
-                            list3.Add(odbcdatareader.GetName(i));
+                            header.Add(odbcdatareader.GetName(i));
                         }
-                        list.Add(list3);
-                        flag = true;
+                        resultList.Add(header);
+                        headerAdded = true;
                     }
                     while (odbcdatareader.Read())
                     {
-                        list2 = new List<string>();
-                        string text2 = "";
+                        row = new List<string>();
+                        string cell = "";
                         for (int j = 0; j < nFields; j++)
                         {
                             object obj = null;
@@ -662,37 +655,37 @@ namespace WindowsFormsSYTERIAClient
                             {
                                 obj = odbcdatareader.GetValue(j);
                             }
-                            text2 = "";
+                            cell = "";
                             if (obj != null)
                             {
-                                string text3 = obj.GetType().ToString();
-                                if (text3.Equals("System.String"))
+                                string typeName = obj.GetType().ToString();
+                                if (typeName.Equals("System.String"))
                                 {
-                                    text2 = obj.ToString();
+                                    cell = obj.ToString();
                                 }
-                                else if (text3.Equals("System.DateTime"))
+                                else if (typeName.Equals("System.DateTime"))
                                 {
                                     string format = "yyyy-MM-dd";
-                                    text2 = ((DateTime)obj).ToString(format);
+                                    cell = ((DateTime)obj).ToString(format);
                                 }
-                                else if (text3.Equals("System.Double"))
+                                else if (typeName.Equals("System.Double"))
                                 {
-                                    text2 = ((double)obj).ToString();
+                                    cell = ((double)obj).ToString();
                                 }
                             }
-                            if (j == 0 && text2.Length == 0)
+                            if (j == 0 && cell.Length == 0)
                             {
                                 break;
                             }
                             if (j == 0)
                             {
-                                text2 = p_odbc_nameAndLabelStr;
+                                cell = odbc_nameAndLabelStr;
                             }
-                            list2.Add(text2);
+                            row.Add(cell);
                         }
-                        if (list2.Count > 0)
+                        if (row.Count > 0)
                         {
-                            list.Add(list2);
+                            resultList.Add(row);
                         }
                     }
                     if (odbcdatareader != null)
@@ -703,12 +696,12 @@ namespace WindowsFormsSYTERIAClient
 					dbconnection.Close();
                 }
             }
-            return list;
+            return resultList;
         }
 
         public List<Object> getPivotDataFromDB(string p_identifer, string p_label_str, List<string> p_dim_name_list, string p_odbc_name)
         {
-            List<List<string>> list = new List<List<string>>();
+            List<List<string>> records = new List<List<string>>();
 			OdbcConnection dbconnection = getDBConnection(p_odbc_name);
 			if (dbconnection == null)
 			{
@@ -744,9 +737,8 @@ namespace WindowsFormsSYTERIAClient
                 }
             }
             string pre_value_id = "";
-			List<string> list2 = new List<string>();
 			List<string> dim_list = new List<string>(p_dim_name_list);
-			List<string> list3 = new List<string>();
+			List<string> record = new List<string>();
 			string periodizitaet = "";
 			string labels = p_label_str;
             while (odbcdatareader.Read())
@@ -773,40 +765,40 @@ namespace WindowsFormsSYTERIAClient
                 System.Windows.Forms.Application.DoEvents(); 
 				for (int i = 0; i < nFields; i++)
                 {
-                    object object2 = odbcdatareader.GetValue(i);
-					string text = object2.GetType().ToString();
+                    object value_object = odbcdatareader.GetValue(i);
+					string typeName = value_object.GetType().ToString();
 					dat = "";
-                    if (object2 != null)
+                    if (value_object != null)
                     {
-						dat = object2.ToString();
+						dat = value_object.ToString();
                         if (i == 1)
                         {
-                            if (text.Equals("System.DateTime"))
+                            if (typeName.Equals("System.DateTime"))
                             {
                                 string format = "yyyy-MM-dd";
-								dat = ((DateTime)object2).ToString(format);
+								dat = ((DateTime)value_object).ToString(format);
 								format = "yyyy";
-								jahr = ((DateTime)object2).ToString(format);
+								jahr = ((DateTime)value_object).ToString(format);
 								jahr_t = (Convert.ToInt32(jahr) - 1).ToString();
 								jahr_tp1 = (Convert.ToInt32(jahr) + 1).ToString();
 								format = "MM";
-								monat = ((DateTime)object2).ToString(format);
+								monat = ((DateTime)value_object).ToString(format);
 								format = "dd";
-								tag = ((DateTime)object2).ToString(format);
-								int num = Convert.ToInt32(monat);
-								if (num >= 1 && num <= 3)
+								tag = ((DateTime)value_object).ToString(format);
+								int nmonth = Convert.ToInt32(monat);
+								if (nmonth >= 1 && nmonth <= 3)
 								{
 									quam = "1";
 								}
-								else if (num >= 4 && num <= 6)
+								else if (nmonth >= 4 && nmonth <= 6)
 								{
 									quam = "2";
 								}
-								else if (num >= 7 && num <= 9)
+								else if (nmonth >= 7 && nmonth <= 9)
 								{
 									quam = "3";
 								}
-								else if (num >= 10 && num <= 12)
+								else if (nmonth >= 10 && nmonth <= 12)
 								{
 									quam = "4";
 								}
@@ -894,90 +886,90 @@ namespace WindowsFormsSYTERIAClient
                         dim_list.Add("Tag");
                         dim_list.Add("Wert");
                     }
-                    if (list3.Count != 0)
+                    if (record.Count != 0)
                     {
-                        int text2 = dim_list.IndexOf("macrobondtimeseries");
-                        if (text2 == -1)
+                        int idx = dim_list.IndexOf("macrobondtimeseries");
+                        if (idx == -1)
                         {
                             dim_list.Add("macrobondtimeseries");
-                            list3.Add(labels);
+                            record.Add(labels);
                         }
                         else
                         {
-                            list3[text2] = labels;
+                            record[idx] = labels;
                         }
-						list.Add(list3);
+						records.Add(record);
                     }
-                    list3 = new List<string>();
+                    record = new List<string>();
                     if (!is_value)
                     {
 						val = "";
                     }
                     for (int j = 0; j < dim_list.Count; j++)
                     {
-                        list3.Add("");
+                        record.Add("");
                     }
-					list3[0] = jahr;
-					list3[1] = quam;
-					list3[2] = monat;
-					list3[3] = tag;
-					list3[4] = val;
+					record[0] = jahr;
+					record[1] = quam;
+					record[2] = monat;
+					record[3] = tag;
+					record[4] = val;
                     
                     is_value = false;
                 }
                 else if ((value_id.Length != 0 || dimension_id.Length != 0)
                   && dimension_code.Length != 0)
                 {
-                    int text2 = dim_list.IndexOf(dimension_code);
-                    if (text2 == -1)
+                    int idx = dim_list.IndexOf(dimension_code);
+                    if (idx == -1)
                     {
                         dim_list.Add(dimension_code);
-                        list3.Add(val);
+                        record.Add(val);
                     }
                     else
                     {
-                        list3[text2] = val;
+                        record[idx] = val;
                     }
                     if (b_value_iso && value_iso.Length != 0)
                     {
-                        text2 = dim_list.IndexOf(dimension_code + "_ISO");
-                        if (text2 == -1)
+                        idx = dim_list.IndexOf(dimension_code + "_ISO");
+                        if (idx == -1)
                         {
                             dim_list.Add(dimension_code + "_ISO");
-                            list3.Add(value_iso);
+                            record.Add(value_iso);
                         }
                         else
                         {
-                            list3[text2] = value_iso;
+                            record[idx] = value_iso;
                         }
                     }
                 }
             }
-            if (list3.Count != 0)
+            if (record.Count != 0)
             {
-                int text2 = dim_list.IndexOf("macrobondtimeseries");
-                if (text2 == -1)
+                int idx = dim_list.IndexOf("macrobondtimeseries");
+                if (idx == -1)
                 {
                     dim_list.Add("macrobondtimeseries");
-                    list3.Add(labels);
+                    record.Add(labels);
                 }
                 else
                 {
-                    list3[text2] = labels;
+                    record[idx] = labels;
                 }
-                list.Add(list3);
+                records.Add(record);
             }
             odbcdatareader.Close();
             odbccommand.Dispose();
 			dbconnection.Close();
 
-            List<Object> list4 = new List<Object>();
+            List<Object> result = new List<Object>();
             
-            list4.Add(dim_list);
-            list4.Add(list);
-            list4.Add(periodizitaet);
+            result.Add(dim_list);
+            result.Add(records);
+            result.Add(periodizitaet);
             
-            return list4;
+            return result;
         }
     }
 }
