@@ -197,12 +197,12 @@ namespace SYTERIAClient
 
         }
         /// <summary>
-        /// LVM_SCROLL is the list-view scroll message (LVM_FIRST + 20). SBS_HORZ makes GetScrollPos
+        /// LVM_SCROLL is the list-view scroll message (LVM_FIRST + 20). SB_HORZ makes GetScrollPos
         /// read the horizontal bar.
         /// </summary>
         private const int LVM_FIRST = 0x1000;
         private const int LVM_SCROLL = LVM_FIRST + 20;
-        private const int SBS_HORZ = 0;
+        private const int SB_HORZ = 0;
 
         private SplitContainer splitContainer1;
         private System.ComponentModel.IContainer components;
@@ -254,10 +254,10 @@ namespace SYTERIAClient
                 }
             }
             // For example, Value 37 with Maximum 100 gives "37%".
-            int per = (int)(((double)progressBar.Value / (double)progressBar.Maximum)
+            int per = (int)(((double)progressBar.Value / progressBar.Maximum)
                 * 100);
             using (Graphics graphics = progressBar.CreateGraphics())
-            using (Font font = new Font("Arial", (float)8.25, FontStyle.Regular))
+            using (Font font = new Font("Arial", 8.25F, FontStyle.Regular))
             {
                 graphics.DrawString(per.ToString() + "%",
                     font, Brushes.Black,
@@ -784,7 +784,7 @@ namespace SYTERIAClient
 
             // Read before any sort has happened; ClearSortInListView_label returns to this
             // position.
-            _hScrollValue_init = GetScrollPos(this.listView_label.Handle, SBS_HORZ);
+            _hScrollValue_init = GetScrollPos(this.listView_label.Handle, SB_HORZ);
 
             //One hour interval timer
             SetTimer();
@@ -895,7 +895,6 @@ namespace SYTERIAClient
         /// </summary>
         public void ComboBox_Source_init()
         {
-            int ministryCount = 1;
             List<ComboboxItem> comboBoxItems = new List<ComboboxItem>();
 
             try
@@ -928,7 +927,6 @@ namespace SYTERIAClient
 
                                             // Add the ComboboxItem to the comboBoxItems list
                                             comboBoxItems.Add(item);
-                                            ministryCount++;
                                         }
                                     }
                                 }
@@ -983,7 +981,6 @@ namespace SYTERIAClient
 
             // Den Text des ausgewählten Items holen
             string selectedText = selectedItem.Text;
-            string selectedValue = selectedItem.Value;
 
             this.search_input.Text = "";
             this.statusPanel.Text = "";
@@ -1068,7 +1065,6 @@ namespace SYTERIAClient
 
             // Den Text des ausgewählten Items holen
             string selectedText = selectedItem.Text;
-            string selectedValue = selectedItem.Value;
 
             this.search_input.Text = "";
             this.statusPanel.Text = "";
@@ -1301,8 +1297,8 @@ namespace SYTERIAClient
                 bool same_dims = true;
                 for (int dim_ids_index = 0; dim_ids_index < value_texts_list.Count; dim_ids_index++)
                 {
-                    List<string> value_texts = (List<string>)value_texts_list[dim_ids_index];
-                    List<string> s_value_texts = (List<string>)s_value_text_list_list[dim_ids_index];
+                    List<string> value_texts = value_texts_list[dim_ids_index];
+                    List<string> s_value_texts = s_value_text_list_list[dim_ids_index];
 
                     bool same_dim = true;
                     if (value_texts.Count == s_value_texts.Count)
@@ -1392,8 +1388,8 @@ namespace SYTERIAClient
                     dimTreeNode.Name = dim_id;
                     dimTreeNode.Text = dim_text;
 
-                    List<string> value_ids = (List<string>)value_ids_list[i];
-                    List<string> value_texts = (List<string>)value_texts_list[i];
+                    List<string> value_ids = value_ids_list[i];
+                    List<string> value_texts = value_texts_list[i];
 
                     for (int j = 0; j < value_ids.Count; j++)
                     {
@@ -1635,11 +1631,11 @@ namespace SYTERIAClient
         public void DatatoExcel_Click(object sender, System.EventArgs e)
         {
             Button b = (Button)sender;
-            int numRow = dataGridView1.ColumnCount;
-            int numButton = dataGridView1.RowCount;
+            int numColumn = dataGridView1.ColumnCount;
+            int numRow = dataGridView1.RowCount;
             // The export menu opens only when the grid has at least one column and one row; it
             // appears below the button.
-            if (numRow == 0 || numButton == 0)
+            if (numColumn == 0 || numRow == 0)
             {
                 System.Windows.Forms.MessageBox.Show("No data selected!\n\n", "SYTERIA-Client Info.", System.Windows.Forms.MessageBoxButtons.OK,
                 System.Windows.Forms.MessageBoxIcon.Information);
@@ -1653,9 +1649,9 @@ namespace SYTERIAClient
         {
             Button b = (Button)sender;
 
-            int numRow = dataGridView1.ColumnCount;
-            int numButton = dataGridView1.RowCount;
-            if (numRow == 0 || numButton == 0)
+            int numColumn = dataGridView1.ColumnCount;
+            int numRow = dataGridView1.RowCount;
+            if (numColumn == 0 || numRow == 0)
             {
                 System.Windows.Forms.MessageBox.Show("No data selected!\n\n",
                                     "SYTERIA-Client Info.",
@@ -1669,9 +1665,9 @@ namespace SYTERIAClient
         public void DatatoPivot_Click(object sender, EventArgs e)
         {
             Button b = (Button)sender;
-            int numRow = dataGridView1.ColumnCount;
-            int numButton = dataGridView1.RowCount;
-            if (numRow == 0 || numButton == 0)
+            int numColumn = dataGridView1.ColumnCount;
+            int numRow = dataGridView1.RowCount;
+            if (numColumn == 0 || numRow == 0)
             {
                 System.Windows.Forms.MessageBox.Show("No data selected!\n\n",
                                     "SYTERIA-Client Info.",
@@ -1708,8 +1704,6 @@ namespace SYTERIAClient
                                  object sender,
                                  System.EventArgs e)
         {
-            DateTime s = DateTime.Now;
-
             Microsoft.Office.Interop.Excel.Application xlApp = null;
             Microsoft.Office.Interop.Excel.Workbook oWB = null;
             Microsoft.Office.Interop.Excel.Worksheet oSheet;
@@ -1734,7 +1728,7 @@ namespace SYTERIAClient
                 List<string> dataHeaderStr_list = new List<string>();
                 int data_p_dispList_Count = p_dispList.Count;
                 int columnCount = 0;
-                String periodType = "";
+                String labels_str = "";
                 List<string> tags_all_list = new List<string>();
                 string periodFromStr = "";
                 string periodToStr = "";
@@ -1762,13 +1756,13 @@ namespace SYTERIAClient
                                 if (!macrobondTs_new.Equals(macrobondTs))
                                 {
                                     tags_all_list.Add(macrobondTs_new);
-                                    if (periodType.Length == 0)
+                                    if (labels_str.Length == 0)
                                     {
-                                        periodType = macrobondTs_new;
+                                        labels_str = macrobondTs_new;
                                     }
                                     else
                                     {
-                                        periodType = periodType + "," + macrobondTs_new;
+                                        labels_str = labels_str + "," + macrobondTs_new;
                                     }
                                     macrobondTs = macrobondTs_new;
                                 }
@@ -1781,8 +1775,8 @@ namespace SYTERIAClient
                     // and no Tag give "2001-03-01".
                     if (p_dispList.Count > 4)
                     {
-                        string identifier_new = p_dispList[1][0];
-                        string frequency = p_dispList[1][2];
+                        string year = p_dispList[1][0];
+                        string month = p_dispList[1][2];
                         string tag = "01";
                         dataHeaderStr_list = p_dispList[0];
                         int tagColumnNumber = dataHeaderStr_list.IndexOf("Tag");
@@ -1791,19 +1785,19 @@ namespace SYTERIAClient
                         {
                             tag = p_dispList[1][tagColumnNumber];
                         }
-                        periodFromStr = identifier_new + "-" + frequency + "-" + tag;
+                        periodFromStr = year + "-" + month + "-" + tag;
 
                         if (p_dispList[p_dispList.Count - 4].Count > 4)
                         {
-                            identifier_new = p_dispList[p_dispList.Count - 4][0];
-                            frequency = p_dispList[p_dispList.Count - 4][2];
+                            year = p_dispList[p_dispList.Count - 4][0];
+                            month = p_dispList[p_dispList.Count - 4][2];
                         }
 
                         if (tagColumnNumber != -1)
                         {
                             tag = p_dispList[p_dispList.Count - 4][tagColumnNumber];
                         }
-                        periodToStr = identifier_new + "-" + frequency + "-" + tag;
+                        periodToStr = year + "-" + month + "-" + tag;
                     }
                 }
                 lock (locker)
@@ -1899,10 +1893,10 @@ namespace SYTERIAClient
                             //The problem: array has more dimension than string (Size of array is larger than the size of the string)
                             //So we need the resulted string
 
-                            int rowsInArr = (int)dispList_array.GetLength(0);
+                            int rowsInArr = dispList_array.GetLength(0);
                             // The whole array is written in one Range.Value call starting at B1;
                             // column A stays free for the button and the time stamp.
-                            int colsInArr = (int)dispList_array.GetLength(1);
+                            int colsInArr = dispList_array.GetLength(1);
 
                             ((Excel.Range)oSheet.Cells[start_rowNumberHeader,
                                     start_columnNumberHeader])
@@ -1980,9 +1974,6 @@ namespace SYTERIAClient
             {
                 releaseExcel(xlApp, oWB);
             }
-
-            DateTime e1 = DateTime.Now;
-            TimeSpan elapsed = e1.ToUniversalTime() - s.ToUniversalTime();
         }
 
         /// <summary>
@@ -3637,9 +3628,9 @@ namespace SYTERIAClient
             full_Year_list = less_Year_list;
             full_Year_list.Sort();
 
-            List<string> month_list
-                = new List<string>();
             List<string> day_list
+                = new List<string>();
+            List<string> month_list
                 = new List<string>();
 
             //Full list
@@ -3662,30 +3653,28 @@ namespace SYTERIAClient
                 periodType = getPeriodTypeFromCache(p_labelList_sum[labelIndex]);
                 if (periodType.Length != 0)
                 {
-                    // day_list holds month numbers and month_list holds day numbers, matching the
-                    // DateTime(year, day_list, month_list) call below. The default gives one date
-                    // per year, YYYY-01-01.
-                    month_list = new List<string>(new string[] { "01" });
+                    // The default gives one date per year, YYYY-01-01.
                     day_list = new List<string>(new string[] { "01" });
+                    month_list = new List<string>(new string[] { "01" });
 
                     //Semi-annual
                     if (periodType[0] == 'S' || periodType[0] == 's')
                     {
                         // A leading S means two dates a year, in months 01 and 07, each on day 01.
-                        day_list = new List<string>(new string[] { "01", "07" });
+                        month_list = new List<string>(new string[] { "01", "07" });
                     }
 
                     //Quarter 
                     if (periodType[0] == 'Q' || periodType[0] == 'q')
                     {
                         // A leading Q means the first day of months 01, 04, 07 and 10.
-                        day_list = new List<string>(new string[] { "01", "04", "07", "10" });
+                        month_list = new List<string>(new string[] { "01", "04", "07", "10" });
                     }
 
                     //Month
                     if (periodType[0] == 'M' || periodType[0] == 'm')
                     {
-                        day_list = new List<string>(new string[] { "01", "02", "03", "04", "05", "06", "07", "08", "09", "10", "11", "12" });
+                        month_list = new List<string>(new string[] { "01", "02", "03", "04", "05", "06", "07", "08", "09", "10", "11", "12" });
                     }
 
                     //Week or Day
@@ -3694,32 +3683,32 @@ namespace SYTERIAClient
                         // A leading W or D means every day of every month. Impossible dates such
                         // as 02-30 make the DateTime constructor throw and are skipped in the
                         // catch below.
-                        day_list = new List<string>(new string[] { "01", "02", "03", "04", "05", "06", "07", "08", "09", "10", "11", "12" });
-                        month_list = new List<string>();
+                        month_list = new List<string>(new string[] { "01", "02", "03", "04", "05", "06", "07", "08", "09", "10", "11", "12" });
+                        day_list = new List<string>();
                         for (int k = 1; k <= 31; k++)
                         {
                             if (k < 10)
                             {
-                                month_list.Add("0" + k.ToString());
+                                day_list.Add("0" + k.ToString());
                             }
                             else
                             {
-                                month_list.Add(k.ToString());
+                                day_list.Add(k.ToString());
                             }
                         }
                     }
 
                     for (int i = 0; i < full_Year_list.Count; i++)
                     {
-                        for (int j = 0; j < day_list.Count; j++)
+                        for (int j = 0; j < month_list.Count; j++)
                         {
-                            for (int k = 0; k < month_list.Count; k++)
+                            for (int k = 0; k < day_list.Count; k++)
                             {
                                 DateTime time;
                                 try
                                 {
                                     time = new DateTime(
-                                    Int32.Parse(full_Year_list[i]), Int32.Parse(day_list[j]), Int32.Parse(month_list[k]));
+                                    Int32.Parse(full_Year_list[i]), Int32.Parse(month_list[j]), Int32.Parse(day_list[k]));
                                 }
                                 catch
                                 {
@@ -3727,8 +3716,8 @@ namespace SYTERIAClient
                                 }
 
                                 existingDataTimeStampStr =
-                                full_Year_list[i] + "-" + day_list[j] + "-"
-                                    + month_list[k];
+                                full_Year_list[i] + "-" + month_list[j] + "-"
+                                    + day_list[k];
 
                                 // Weekly series keep only generated dates whose DayOfWeek name
                                 // matches the listed strings.
@@ -4217,14 +4206,13 @@ namespace SYTERIAClient
         {
             this.sort_in_progress = true;
 
-            this._hScrollValue = GetScrollPos(this.listView_label.Handle, SBS_HORZ);
+            this._hScrollValue = GetScrollPos(this.listView_label.Handle, SB_HORZ);
 
             if (listView_label.Items.Count > 0)
             {
                 this.listView_label.TopItem = listView_label.Items[0];
             }
 
-            int index = e.Column;
             string columnHeader = this.listView_label.Columns[e.Column].Text;
 
             if (e.Column != sortColumn)
@@ -4291,7 +4279,7 @@ namespace SYTERIAClient
             this.progressBar.Value = 0;
             // For 8 items each step is 12.5%. Math.Ceiling turns the running total into 13, 25, 38
             // and so on.
-            float progressPart2 = 100f / (float)this.listView_label.Items.Count;
+            float progressPart2 = 100f / this.listView_label.Items.Count;
             float progressPart1 = 0f;
             int progress = 0;
 
@@ -4314,7 +4302,7 @@ namespace SYTERIAClient
                 }
 
                 progressPart1 += progressPart2;
-                int progress_new = (int)System.Math.Ceiling((double)progressPart1);
+                int progress_new = (int)System.Math.Ceiling(progressPart1);
                 Application.DoEvents();
                 if (progress_new != progress)
                 {
@@ -4366,18 +4354,18 @@ namespace SYTERIAClient
             if (hit.Item != null)
             {
                 ListViewItem dragitem = (ListViewItem)e.Data.GetData(typeof(ListViewItem));
-                Swapinlistbox(dragitem.Index, hit.Item.Index);
+                MoveInListView(dragitem.Index, hit.Item.Index);
             }
 
         }
         /// <summary>
-        /// Moves the item from indexA to indexB rather than exchanging the two items.
+        /// Moves the item from indexA to indexB.
         /// </summary>
-        private void Swapinlistbox(int indexA, int indexB)
+        private void MoveInListView(int indexA, int indexB)
         {
-            ListViewItem removeddItem = listView_label.Items[indexA];
-            listView_label.Items.Remove(removeddItem);
-            listView_label.Items.Insert(indexB, removeddItem);
+            ListViewItem movedItem = listView_label.Items[indexA];
+            listView_label.Items.Remove(movedItem);
+            listView_label.Items.Insert(indexB, movedItem);
         }
 
         private void tabControl1_Selected(object sender, TabControlEventArgs e)
@@ -5061,8 +5049,6 @@ namespace SYTERIAClient
 
         private void help_about_Click(object sender, EventArgs e)
         {
-            MenuItem helpAbout = (MenuItem)sender;
-
             string picturePath = Path.Combine(
                 Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase), "icon-xls-w-64.png");
             if (picturePath.StartsWith("file:\\"))
@@ -5237,7 +5223,7 @@ namespace SYTERIAClient
 
         private void StoreHScrollValue()
         {
-            this._hScrollValue = GetScrollPos(this.listView_label.Handle, SBS_HORZ);
+            this._hScrollValue = GetScrollPos(this.listView_label.Handle, SB_HORZ);
         }
 
         private void RecoverHorizontalScroll()
@@ -5246,7 +5232,7 @@ namespace SYTERIAClient
             // LVM_SCROLL takes a relative amount, so the difference is sent: saved 120 with
             // current 0 scrolls by 120. LockWindowUpdate suppresses the flicker, and IntPtr.Zero
             // unlocks the window again.
-            int moveto = this._hScrollValue - GetScrollPos(this.listView_label.Handle, SBS_HORZ);
+            int moveto = this._hScrollValue - GetScrollPos(this.listView_label.Handle, SB_HORZ);
             SendMessage(this.listView_label.Handle, LVM_SCROLL, moveto, 0);
             LockWindowUpdate(IntPtr.Zero);
         }
