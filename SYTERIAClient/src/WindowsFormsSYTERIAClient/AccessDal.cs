@@ -482,7 +482,6 @@ namespace WindowsFormsSYTERIAClient
 			
 			int nFields = odbcdatareader.FieldCount;
             int ye_prev = 0;
-            int counter = 0;
             while (odbcdatareader.Read())
             {
                 row = new List<string>();
@@ -574,7 +573,6 @@ namespace WindowsFormsSYTERIAClient
                 }
                 if (row.Count > 0)
                 {
-                    counter++;
                     resultList.Add(row);
                 }
             }
@@ -726,7 +724,6 @@ namespace WindowsFormsSYTERIAClient
             }
             System.Windows.Forms.Application.DoEvents();
 			int nFields = odbcdatareader.FieldCount;
-            int counter = 0;
             bool b_value_iso = false;
             for (int i = 0; i < nFields; i++)
             {
@@ -736,25 +733,22 @@ namespace WindowsFormsSYTERIAClient
                     break;
                 }
             }
-            string pre_value_id = "";
+            string periodDate_old = "";
 			List<string> dim_list = new List<string>(p_dim_name_list);
 			List<string> record = new List<string>();
 			string periodizitaet = "";
 			string labels = p_label_str;
             while (odbcdatareader.Read())
             {
-                counter++;
                 string dat = "";
                 string dimension_code = "";
                 string val = "";
                 string dimension_id = "";
                 string value_id = "";
-                string uevagnam = "";
+                string periodDate = "";
                 string jahr = "";
-                string jahr_t = "";
-                string jahr_tp1 = "";
                 string monat = "";
-                string quam = "";
+                string quartal = "";
                 string tag = "";
                 string dimension_text = "";
                 string value_text = "";
@@ -779,8 +773,6 @@ namespace WindowsFormsSYTERIAClient
 								dat = ((DateTime)value_object).ToString(format);
 								format = "yyyy";
 								jahr = ((DateTime)value_object).ToString(format);
-								jahr_t = (Convert.ToInt32(jahr) - 1).ToString();
-								jahr_tp1 = (Convert.ToInt32(jahr) + 1).ToString();
 								format = "MM";
 								monat = ((DateTime)value_object).ToString(format);
 								format = "dd";
@@ -788,22 +780,22 @@ namespace WindowsFormsSYTERIAClient
 								int nmonth = Convert.ToInt32(monat);
 								if (nmonth >= 1 && nmonth <= 3)
 								{
-									quam = "1";
+									quartal = "1";
 								}
 								else if (nmonth >= 4 && nmonth <= 6)
 								{
-									quam = "2";
+									quartal = "2";
 								}
 								else if (nmonth >= 7 && nmonth <= 9)
 								{
-									quam = "3";
+									quartal = "3";
 								}
 								else if (nmonth >= 10 && nmonth <= 12)
 								{
-									quam = "4";
+									quartal = "4";
 								}
                             }
-                            uevagnam = dat;
+                            periodDate = dat;
                         }
                         else if (odbcdatareader.GetName(i).Equals("dimension_id"))
                         {
@@ -875,9 +867,9 @@ namespace WindowsFormsSYTERIAClient
                 {
                     periodizitaet = value_cn;
                 }
-                if (!uevagnam.Equals(pre_value_id))
+                if (!periodDate.Equals(periodDate_old))
                 {
-                    pre_value_id = uevagnam;
+                    periodDate_old = periodDate;
                     if (dim_list.Count == 0)
                     {
                         dim_list.Add("Jahr");
@@ -910,7 +902,7 @@ namespace WindowsFormsSYTERIAClient
                         record.Add("");
                     }
 					record[0] = jahr;
-					record[1] = quam;
+					record[1] = quartal;
 					record[2] = monat;
 					record[3] = tag;
 					record[4] = val;
