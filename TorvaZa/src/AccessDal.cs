@@ -61,7 +61,7 @@ namespace TorvaZa
             public List<List<string>> getDataFromDB(String p_identifer, String p_periodFromStr, String p_periodToStr, String p_periodType, String p_odbc_name)
         {
             List<List<string>> m_resultList = new List<List<string>>();
-            List<string> records = new List<string>();
+            List<string> record = new List<string>();
 
             List<string> m_daysList = new List<string>();
             List<string> m_monthsList = new List<string>();
@@ -123,7 +123,7 @@ namespace TorvaZa
             int savedYear = 0;
             while (reader.Read())
             {
-                records = new List<string>();
+                record = new List<string>();
                 objStr = "";
                 bool hit = true;
                 for (var i = 0; i < fieldCount; i++)
@@ -158,8 +158,7 @@ namespace TorvaZa
                     // strings are not split.
                     if (i == 1)
                     {
-                        string dt = "";
-                        dt = objStr;
+                        string dt = objStr;
                         if (dt.Length > 9)
                         {
                             if (m_daysList.IndexOf(dt.Substring(8,2)) == -1)
@@ -182,38 +181,38 @@ namespace TorvaZa
                                 m_datesList.Add(dt);
                             }
 
-                            int xyear = int.Parse(dt.Substring(0,4));
+                            int year = int.Parse(dt.Substring(0,4));
                             // Gap filling: a jump of more than one year since the previous row
                             // adds each missing year. For example, rows in 2015 then 2018 add 2016
                             // and 2017. This assumes the rows arrive in ascending date order.
-                            if (savedYear != 0 && (xyear-savedYear) > 1)
+                            if (savedYear != 0 && (year-savedYear) > 1)
                             {
-                                for (int II = savedYear + 1; II < xyear; II++)
+                                for (int missingYear = savedYear + 1; missingYear < year; missingYear++)
                                 {
-                                    if (m_yearsList.IndexOf(II.ToString()) == -1)
+                                    if (m_yearsList.IndexOf(missingYear.ToString()) == -1)
                                     {
-                                        m_yearsList.Add(II.ToString());
+                                        m_yearsList.Add(missingYear.ToString());
 
-                                        int xStep = 1;
+                                        int monthStep = 1;
                                         // Only the first character of p_periodType is read, so it
                                         // must not be empty. A, Y and J mean annual, S semiannual,
                                         // Q quarterly and M monthly. An unknown letter keeps step
                                         // 1 and is filled like monthly.
                                         if (p_periodType[0] == 'A' || p_periodType[0] == 'a' || p_periodType[0] == 'Y' || p_periodType[0] == 'y' || p_periodType[0] == 'J' || p_periodType[0] == 'j')
                                         {
-                                            xStep = 12; // Annual dataset
+                                            monthStep = 12; // Annual dataset
                                         }
                                         else if (p_periodType[0] == 'S' || p_periodType[0] == 's')
                                         {
-                                            xStep = 6; // Semiannual dataset
+                                            monthStep = 6; // Semiannual dataset
                                         }
                                         else if (p_periodType[0] == 'Q' || p_periodType[0] == 'q')
                                         {
-                                            xStep = 3; // Quarterly dataset
+                                            monthStep = 3; // Quarterly dataset
                                         }
                                         else if (p_periodType[0] == 'M' || p_periodType[0] == 'm')
                                         {
-                                            xStep = 1; // Monthly dataset
+                                            monthStep = 1; // Monthly dataset
                                         }
 
                                         // Weekly and daily series get their missing years listed
@@ -221,28 +220,28 @@ namespace TorvaZa
                                         // creates rows.
                                         if (p_periodType[0] == 'W' || p_periodType[0] == 'w')
                                         {
-                                            xStep = 1; // Weekly dataset
+                                            monthStep = 1; // Weekly dataset
                                         }
                                         else if (p_periodType[0] == 'D' || p_periodType[0] == 'd' || p_periodType[0] == 'T' || p_periodType[0] == 't')
                                         {
-                                            xStep = 1; // Daily dataset
+                                            monthStep = 1; // Daily dataset
                                         }
                                         else
                                         {
-                                            // Months 1 to 12 are stepped by xStep. Step 12 gives
+                                            // Months 1 to 12 are stepped by monthStep. Step 12 gives
                                             // month 1 only, 6 gives months 1 and 7, 3 gives 1, 4,
                                             // 7 and 10, and 1 gives all twelve. Each placeholder
                                             // is dated on the first of its month.
-                                            for (int x = 1; x <= 12; x += xStep)
+                                            for (int month = 1; month <= 12; month += monthStep)
                                             {
                                                 string newDate = "";
-                                                if (x < 10)
+                                                if (month < 10)
                                                 {
-                                                    newDate = II.ToString() + "-0" + x + "-01";
+                                                    newDate = missingYear.ToString() + "-0" + month + "-01";
                                                 }
                                                 else
                                                 {
-                                                    newDate = II.ToString() + "-" + x + "-01";
+                                                    newDate = missingYear.ToString() + "-" + month + "-01";
                                                 }
                                                 // For ensure that the new date between the from-to date
                                                 if (m_periodFromStr_custom.Length == 0 || m_periodFromStr_custom == "*" ||
@@ -277,7 +276,7 @@ namespace TorvaZa
                             // Updated even if the current row is then dropped by the range filter.
                             // Gaps are therefore measured between all rows read, not just the kept
                             // ones.
-                            savedYear = xyear;
+                            savedYear = year;
                         }
 
                         if (dt.Length != 0)
@@ -302,12 +301,12 @@ namespace TorvaZa
                         }
                     }
 
-                    records.Add(objStr);
+                    record.Add(objStr);
                 }
 
                 if(hit)
                 {
-                    m_resultList.Add(records);
+                    m_resultList.Add(record);
                 }
             }
 
@@ -357,13 +356,13 @@ namespace TorvaZa
             // Logging the label on the top...
             if (!p_write_name)
             {
-                List<string> fisrtrec = new List<string>();
+                List<string> firstRecord = new List<string>();
                 for (var i = 0; i < fieldCount; i++)
                 {
-                    fisrtrec.Add(reader.GetName(i));
+                    firstRecord.Add(reader.GetName(i));
                 }
 
-                result.Add(fisrtrec);
+                result.Add(firstRecord);
 
                 if (Globals.ThisAddIn.myUserControl1.s_metaDataResultsListList.Count == 0 && result.Count != 0)
                 {
@@ -492,7 +491,7 @@ namespace TorvaZa
         {
             List<List<string>> m_resultList = new List<List<string>>();
             List<string> m_dim_name_list = p_dim_name_list;
-            List<string> recrord = new List<string>();
+            List<string> record = new List<string>();
 
             OdbcConnection conn = getDBConnection(p_odbc_name);
             if (conn == null)
@@ -770,7 +769,7 @@ namespace TorvaZa
                     }
 
                     // Finish the previous record
-                    if(recrord.Count != 0)
+                    if(record.Count != 0)
                     {
                         // The series label goes in the "macrobondtimeseries" column. It is
                         // appended on the first finished record and written by index after that.
@@ -778,16 +777,16 @@ namespace TorvaZa
                         if (idx == -1)
                         {
                             m_dim_name_list.Add("macrobondtimeseries");
-                            recrord.Add(label_str);
+                            record.Add(label_str);
                         }
                         else
                         {
-                            recrord[idx] = label_str;
+                            record[idx] = label_str;
                         }
-                        m_resultList.Add(recrord);
+                        m_resultList.Add(record);
                     }
 
-                    recrord = new List<string>();
+                    record = new List<string>();
 
                     // The first row of a date fills the value cell only when its dimension_code is
                     // "value". Otherwise the value cell is empty.
@@ -800,25 +799,25 @@ namespace TorvaZa
                     // appended as they are discovered.
                     for (var i = 0; i < m_dim_name_list.Count; i++)
                     {
-                        recrord.Add("");
+                        record.Add("");
                     }
 
                     if(Globals.ThisAddIn.myUserControl1.GetSaisonCheckBoxValue())
                     {
-                        recrord[0] = year;
-                        recrord[1] = saison;
-                        recrord[2] = quarter;
-                        recrord[3] = month;
-                        recrord[4] = day;
-                        recrord[5] = value_text_defaultlanguage;
+                        record[0] = year;
+                        record[1] = saison;
+                        record[2] = quarter;
+                        record[3] = month;
+                        record[4] = day;
+                        record[5] = value_text_defaultlanguage;
                     }
                     else
                     {
-                        recrord[0] = year;
-                        recrord[1] = quarter;
-                        recrord[2] = month;
-                        recrord[3] = day;
-                        recrord[4] = value_text_defaultlanguage;
+                        record[0] = year;
+                        record[1] = quarter;
+                        record[2] = month;
+                        record[3] = day;
+                        record[4] = value_text_defaultlanguage;
                     }
 
                     bValue = false;
@@ -837,11 +836,11 @@ namespace TorvaZa
                             {
                                 // Dimension NAME
                                 m_dim_name_list.Add(rest_value);
-                                recrord.Add(value_text_defaultlanguage);
+                                record.Add(value_text_defaultlanguage);
                             }
                             else
                             {
-                                recrord[idx] = value_text_defaultlanguage;
+                                record[idx] = value_text_defaultlanguage;
                             }
 
                             // An ISO code, when the column exists and is filled, gets its own
@@ -852,11 +851,11 @@ namespace TorvaZa
                                 if (idx == -1)
                                 {
                                     m_dim_name_list.Add(rest_value + "_ISO");
-                                    recrord.Add(value_iso);
+                                    record.Add(value_iso);
                                 }
                                 else
                                 {
-                                    recrord[idx] = value_iso;
+                                    record[idx] = value_iso;
                                 }
                             }
                         }
@@ -866,19 +865,19 @@ namespace TorvaZa
 
             // The last open record is never closed by a date change, so it is finished here in the
             // same way.
-            if (recrord.Count != 0)
+            if (record.Count != 0)
             {
                 int idx = m_dim_name_list.IndexOf("macrobondtimeseries");
                 if (idx == -1)
                 {
                     m_dim_name_list.Add("macrobondtimeseries");
-                    recrord.Add(label_str);
+                    record.Add(label_str);
                 }
                 else
                 {
-                    recrord[idx] = label_str;
+                    record[idx] = label_str;
                 }
-                m_resultList.Add(recrord);
+                m_resultList.Add(record);
             }
             
             reader.Close();
@@ -898,11 +897,10 @@ namespace TorvaZa
         {
             DateTime m_dt;
             int m_integer;
-            if(p_periodStr.Length >= 8 && !int.TryParse(p_periodStr.ToString(), out m_integer))
+            if(p_periodStr.Length >= 8 && !int.TryParse(p_periodStr, out m_integer))
             {
                 m_dt = System.Convert.ToDateTime(p_periodStr);
-                DateTime dt = m_dt;
-                return dt.ToString(p_customFormat);
+                return m_dt.ToString(p_customFormat);
             }
             return p_periodStr;
         }
