@@ -47,11 +47,11 @@ namespace SYTERIAClient {
 			    {
 			    	// Conversion uses the current culture; text that does not parse throws, and
 			    	// nothing here catches it, so one bad value in the column aborts the sort.
-			    	Double x_int = Convert.ToDouble(x_string);
-			    	Double y_int = Convert.ToDouble(y_string);
+			    	Double x_double = Convert.ToDouble(x_string);
+			    	Double y_double = Convert.ToDouble(y_string);
 			    	// For example 9 sorts before 10 here, while the string comparison below would
 			    	// place "10" first.
-			    	return_value = x_int.CompareTo(y_int);
+			    	return_value = x_double.CompareTo(y_double);
 			    } else {
 				// Compare the two strings.
 					return_value = String.Compare(x_string,y_string);

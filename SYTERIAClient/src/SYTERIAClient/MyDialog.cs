@@ -79,8 +79,8 @@ namespace SYTERIAClient
 			// px below it for the buttons.
 			radiogrp_h = 30*(p_excelCapList.Count+1);
 
-			int okx = w - 20; // width of the content area - also used to place the Cancel button
-			int cancelx = okx - 20; // width of the radio buttons
+			int contentWidth = w - 20; // width of the content area - also used to place the Cancel button
+			int radioWidth = contentWidth - 20; // width of the radio buttons
 
 			okButton = new Button();
 			okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
@@ -92,7 +92,7 @@ namespace SYTERIAClient
 			Controls.Add(okButton);
 			
 			cancelButton = new Button();
-			cancelButton.Location = new System.Drawing.Point(okx-100, h-70);
+			cancelButton.Location = new System.Drawing.Point(contentWidth-100, h-70);
 			cancelButton.Size = new System.Drawing.Size(80, 25);
 			cancelButton.Text = "Cancel";
 			cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
@@ -101,7 +101,7 @@ namespace SYTERIAClient
 			radiogroup = new GroupBox();
 			radiogroup.Text = "Please select...";
 			radiogroup.Location = new System.Drawing.Point(10, 20);
-			radiogroup.Size = new System.Drawing.Size(okx,(radiogrp_h));
+			radiogroup.Size = new System.Drawing.Size(contentWidth,(radiogrp_h));
 			Controls.Add(radiogroup);
 			
 			xpos = 10;
@@ -115,7 +115,7 @@ namespace SYTERIAClient
 				radio_button.Location = new System.Drawing.Point(xpos, ypos);
 				// Buttons are 20 px narrower than the group box so captions stay within its
 				// border.
-				radio_button.Size = new System.Drawing.Size(cancelx, 25);
+				radio_button.Size = new System.Drawing.Size(radioWidth, 25);
 				radio_button.Click += new EventHandler(OnRadio);
 				// Set this radio's parent to the grouping box above (populate as we go).
 				radio_button.Text = p_excelCapList[p];
